@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class VD_HudElementTextureMovable : VD_HudElementTextured {
+
+	//===========================================
+	protected override void SetPosition() {	}
+}

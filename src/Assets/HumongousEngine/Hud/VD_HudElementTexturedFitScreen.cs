@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class VD_HudElementTexturedFitScreen : VD_HudElementTextured {
+
+	//===========================================
+	protected override void SetScale() {
+		transform.localScale = new Vector3(VD_ConfigurationManager.GetInstance().GetGameSize().x, VD_ConfigurationManager.GetInstance().GetGameSize().y, transform.localScale.z);
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using UnityEngine;
+
+public delegate UnityEngine.Object  LoadAssetDelegate(string path, Type type);
+public delegate string              PathFromGUIDDelegate(string path);
+public delegate string              GUIDFromPathDelegate(string guid);
+
+public interface ISpriteAggregator
+{
+	void Aggregate(PathFromGUIDDelegate guid2Path, LoadAssetDelegate load, GUIDFromPathDelegate path2Guid);
+	Texture2D[] SourceTextures { get; }
+	CSpriteFrame[] SpriteFrames { get; }
+}

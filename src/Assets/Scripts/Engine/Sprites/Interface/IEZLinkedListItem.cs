@@ -1,0 +1,6 @@
+public interface IEZLinkedListItem<T>
+{
+	T prev { get; set; }
+	
+	T next { get; set; }
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class VD_HudMenuBackgroundControllerMainMenu:VD_HudMenuBackgroundController
+{
+	public VD_MenuBackground title;
+	public VD_MenuBackground menuBackgroundOnlyMain;
+	public VD_MenuBackground menuBackground;
+	
+	public override void Reset ()
+	{
+		base.Reset ();
+	
+		if(menuManager.GetNextGameState() == GameState.MainMenu)
+		{
+			menuBackgroundOnlyMain.SetVisible();
+		}
+		else
+		{
+			menuBackgroundOnlyMain.SetInvisible();
+		}
+		
+		menuBackground.SetVisible();
+	}
+	
+	protected override void UpdateBackgroundStuff ()
+	{
+	}
+	
+	public override void OnRemovedFromHudManager ()
+	{
+		base.OnRemovedFromHudManager();
+		
+		menuBackgroundOnlyMain.SetInvisible();
+		menuBackground.SetInvisible();
+		
+		
+	}
+	
+	public bool IsDoingAnimation()
+	{
+		return false;
+	}
+	
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class VD_ChallengeBackground : VD_Logic
+{
+	
+	
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum TransitionInfo
+{
+	FirstHalf,
+	SecondHalf,
+	Complete
+}

@@ -1,0 +1,9 @@
+public enum UnlockedMinigames
+{
+	None,
+	HasUnlockedMinigame1,
+	HasUnlockedMinigame2,
+	HasUnlockedMinigame3,
+	HasUnlockedMinigame4,
+	HasUnlockedMinigame5
+}

@@ -1,0 +1,11 @@
+public enum TerrainBorder
+{
+	NoBorder,
+	Border,
+	TerrainEnd,
+	TerrainEndBorder,
+	NoPhysicsEffectNoBorder,
+	NoPhysicsEffectBorder,
+	NoPhysicsEffectTerrainEnd,
+	NoPhysicsEffectTerrainEndBorder
+}

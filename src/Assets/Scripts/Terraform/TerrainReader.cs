@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public enum TerrainReaderState
+{
+	ReadingTexture,
+	CalculatingBorders,
+	CalculatingTerrainEnds,
+	GeneratePhysics,
+	CalculatingAngles,
+	Repainting,
+	OK,
+	Empty
+}

@@ -1,0 +1,14 @@
+using System;
+
+public enum TerrainColor
+{
+	White,
+	Black,
+	Blue,
+	Red,
+	Yellow,
+	Green,
+	Brown,
+	NonTraspasableNonPaintable,
+	Object
+}

@@ -1,0 +1,5 @@
+public enum VD_Device
+{
+	IPhone,
+	IPad
+}

@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public class VD_HudButtonResetLevel : VD_HudText {
+	protected VD_GameWorldManager 	gameWorldManager;
+	protected VD_MenuManager		menuManager;
+	protected VD_HudLoading			hudLoading;
+	bool hasBeenActivated;
+	
+	public override void Initialize(){
+		menuManager = (FindObjectOfType(typeof(VD_MenuManager)) as VD_MenuManager);
+		gameWorldManager = (FindObjectOfType(typeof(VD_GameWorldManager)) as VD_GameWorldManager);
+		hudLoading = (GameObject.Find("HudLoading").GetComponent(typeof(VD_HudLoading)) as VD_HudLoading);
+		base.Initialize();
+	}
+	
+	public override void ApplyHudElementEffects(){
+		base.ApplyHudElementEffects();
+		if(this.isElementPressUpAndFingerReleased()){
+			Time.timeScale = 1.0f;
+			audioManager.StopAllFxSounds();
+			hudLoading.SetColor(LoadingColor.Black);
+			hudLoading.Show(true, false);
+			hasBeenActivated = true;
+			VD_LogicChangeLevel logicChangeLevel = FindObjectOfType(typeof(VD_LogicChangeLevel)) as VD_LogicChangeLevel;
+			if(logicChangeLevel){
+				logicChangeLevel.CancelChangeLevel();
+			}
+		}
+	}
+	
+	
+	public override void Reset() {
+		base.Reset();
+		gameWorldManager.PreventFxFromPausing(soundOnPressed, gameObject);
+	}
+	
+	
+	public override void Update(){
+		base.Update();
+		
+		if (hasBeenActivated && hudLoading.IsOpaque()) {
+			menuManager.SetGameStateBeforePause();
+			gameWorldManager.Unpause();
+			gameWorldManager.ResetAndReturnToLastCheckPoint(true);
+		}
+	}
+}

@@ -1,0 +1,59 @@
+using UnityEngine;
+
+public class VD_HudButtonArcadeExtras : VD_HudElementTextured
+{
+	public Mesh CrawlaggarMesh;
+	public Mesh VaccumoreMesh;
+	public Mesh ShyphonithMesh;
+	public Mesh KlimethMesh;
+	public Mesh CustodissMesh;
+	
+	protected MeshFilter meshFilter;
+
+	public override void Initialize()
+	{
+		meshFilter = GetComponent<MeshFilter>();
+		base.Initialize();
+	}
+	
+	public override void Reset()
+	{
+		base.Reset();
+	}
+	
+	public void SetArcadeGame(string aName)
+	{
+		switch(aName)
+		{
+			case "Crawlaggar":
+			{
+				meshFilter.sharedMesh = CrawlaggarMesh;
+				break;
+			}
+			case "Vaccumore":
+			{
+				meshFilter.sharedMesh = VaccumoreMesh;
+				break;
+			}
+			case "Shyphonith":
+			{
+				meshFilter.sharedMesh = ShyphonithMesh;
+				break;
+			}
+			case "Klimeth":
+			{
+				meshFilter.sharedMesh = KlimethMesh;
+				break;
+			}
+			case "Custodiss":
+			{
+				meshFilter.sharedMesh = CustodissMesh;
+				break;
+			}
+			default:
+			{
+				break;
+			}
+		}
+	}
+}

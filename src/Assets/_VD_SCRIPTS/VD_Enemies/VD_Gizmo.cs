@@ -1,0 +1,3 @@
+public class VD_Gizmo : VD_Logic 
+{
+}

@@ -1,0 +1,86 @@
+using UnityEngine;
+
+public class VD_HudButtonLoadLevelAnimations : VD_Logic 
+{
+	private VD_GraphicsSprite sprite;
+	private string mAnimationToPlay;
+
+	public override void Initialize()
+	{
+		sprite = GetComponent<VD_GraphicsSprite>();
+        mAnimationToPlay = string.Empty;
+        renderer.enabled = false;
+		base.Initialize();
+	}
+
+	public override void Reset()
+	{
+		renderer.enabled = false;
+		base.Reset();
+	}
+
+    public override void Pause()
+    {
+        if (sprite)
+        {
+            sprite.Pause();
+        }
+        base.Pause();
+    }
+
+    public override void Unpause()
+    {
+        if (sprite)
+        {
+            sprite.Unpause();
+        }
+        base.Unpause();
+    }
+
+	public void ChangeAnimation(string aAnimation)
+	{
+		ChangeAnimation(aAnimation, true);
+	}
+
+	public void ChangeAnimation(string aAnimation, bool randomize)
+	{
+		bool randomizeDone = mAnimationToPlay != aAnimation;
+        
+		if(aAnimation == "ClearLevel")
+		{
+			sprite.SetWidth(120f);
+			sprite.SetHeight(120f);
+		}
+		else
+		{
+			sprite.SetWidth(50f);
+			sprite.SetHeight(50f);
+		}
+		
+		mAnimationToPlay = aAnimation;
+		
+        renderer.enabled = true;
+		sprite.SetAnimation(mAnimationToPlay, true);
+
+		if(randomize && randomizeDone)
+		{
+			sprite.SetRandomFrame();
+		}
+	}
+
+	public bool IsAnimationDone()
+	{
+		return sprite.IsAnimationDone();
+	}
+
+    public string GetAnimation()
+    {
+        return sprite.GetCurrentAnimation();
+    }
+
+    public void DisableAnimation()
+    {
+        mAnimationToPlay = string.Empty;
+        renderer.enabled = false;
+    }
+}

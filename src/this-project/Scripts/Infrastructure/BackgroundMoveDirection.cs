@@ -1,0 +1,6 @@
+public enum BackgroundMoveDirection
+{
+	ToLeftLevel,
+	ToRightLevel,
+	ToCenter
+}

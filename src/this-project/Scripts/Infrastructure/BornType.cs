@@ -1,0 +1,5 @@
+public enum BornType
+{
+	Born,
+	BabyBorn
+}

@@ -1,0 +1,8 @@
+public enum CameraMode
+{
+	CameraNormal,
+	CameraVoid,
+	ZoomIn,
+	ZoomOut,
+	CameraMenu
+}

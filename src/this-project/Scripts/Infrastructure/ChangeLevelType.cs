@@ -1,0 +1,6 @@
+public enum ChangeLevelType
+{
+	AdvanceRight,
+	Fall,
+	Teleport
+}

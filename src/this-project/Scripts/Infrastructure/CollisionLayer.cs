@@ -1,0 +1,14 @@
+public enum CollisionLayer
+{
+	WalkingEnemy,
+	Standard,
+	Fillior,
+	Mandakkar,
+	Born,
+	Vaccumore,
+	Static,
+	ProbeShot,
+	Coconut,
+	AntenaRay,
+	Void
+}

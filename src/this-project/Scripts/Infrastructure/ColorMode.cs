@@ -1,0 +1,5 @@
+public enum ColorMode
+{
+	Add,
+	Subtract
+}

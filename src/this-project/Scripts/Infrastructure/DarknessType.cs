@@ -1,0 +1,5 @@
+public enum DarknessType
+{
+	FullDarkness,
+	Translucid
+}

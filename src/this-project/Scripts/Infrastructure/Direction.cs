@@ -1,0 +1,7 @@
+public enum Direction
+{
+	Floor,
+	Roof,
+	Left,
+	Right
+}

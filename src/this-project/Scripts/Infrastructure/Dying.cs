@@ -1,0 +1,11 @@
+public enum Dying
+{
+	Normal,
+	Explode,
+	Smashed,
+	Sucked,
+	Box,
+	FireCocorain,
+	Void,
+	Fire
+}

@@ -1,0 +1,8 @@
+public enum ExtrasUnviewedMinigameEvents
+{
+	HasUnViewedMinigame1,
+	HasUnViewedMinigame2,
+	HasUnViewedMinigame3,
+	HasUnViewedMinigame4,
+	HasUnViewedMinigame5
+}

@@ -1,0 +1,8 @@
+public enum FontColor
+{
+	White,
+	Black,
+	Green,
+	Red,
+	Blue
+}

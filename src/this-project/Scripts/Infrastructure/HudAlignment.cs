@@ -1,0 +1,8 @@
+public enum HudAlignment
+{
+	TopLeft,
+	TopRight,
+	BottomLeft,
+	BottomRight,
+	Center
+}

@@ -1,0 +1,7 @@
+public enum HudMode
+{
+	TwoFingers,
+	OneFingerLeft,
+	OneFingerRight,
+	Accelerometer
+}

@@ -1,0 +1,6 @@
+public enum LevelFlags
+{
+	Normal,
+	AfterTutorial,
+	Challenge
+}

@@ -1,0 +1,7 @@
+public enum LevelTemperature
+{
+	Normal,
+	Hot,
+	Cold,
+	VeryCold
+}

@@ -1,0 +1,6 @@
+public enum ScreenResCorrectionMode
+{
+	Above,
+	Center,
+	Below
+}

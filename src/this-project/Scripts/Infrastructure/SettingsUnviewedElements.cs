@@ -1,0 +1,6 @@
+public enum SettingsUnviewedElements
+{
+	HasViewedInternetLanguage,
+	HasViewedNewSongs,
+	HasViewedOldSongs
+}

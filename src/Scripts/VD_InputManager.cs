@@ -685,7 +685,7 @@ public class VD_InputManager : VD_Manager {
 					moveSensibility = bornMoveSensibilityIPhone;
 				}
 				
-				if(gameWorldManager.GetOrientation()==VD_Orientation.Right) {
+				if(gameWorldManager.GetOrientation()==Orientation.Right) {
 					if(Input.acceleration.y<-moveSensibility && Input.acceleration.y>-1) {
 						gameWorldManager.GetBorn().Move(MoveDirection.Right);
 					} else if(Input.acceleration.y>moveSensibility && Input.acceleration.y<1) {
@@ -746,7 +746,7 @@ public class VD_InputManager : VD_Manager {
 	}
 	
 	private bool IsInsideControlLimits() {
-		if(gameWorldManager.GetOrientation()==VD_Orientation.Right) {
+		if(gameWorldManager.GetOrientation()==Orientation.Right) {
 			return  (Input.acceleration.x < 0);
 		} else {
 			return  (Input.acceleration.x > 0);

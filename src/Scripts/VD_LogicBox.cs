@@ -114,7 +114,7 @@ public class VD_LogicBox : VD_LogicWithGraphicsDisplacementController
 			
 		Vector2 previousSpeed = physics.GetVelocityTwoFramesAgo();
 		if(previousSpeed.y < 0){
-			foreach(CollisionDirectionInfo.Collision c in physics.collisionInfo.Floor.collisionsWithObjects){
+			foreach(VD_Collision c in physics.collisionInfo.Floor.collisionsWithObjects){
                 c.otherObject.SendMessageUpwards("KillIt", Dying.Box);
 			}
 		}

@@ -10,5 +10,7 @@ public enum TerrainColor
 	Green,
 	Brown,
 	NonTraspasableNonPaintable,
-	Object
+	Object,
+	None,
+	ColorNone
 }

@@ -4,5 +4,10 @@ public enum CameraMode
 	CameraVoid,
 	ZoomIn,
 	ZoomOut,
-	CameraMenu
+	CameraMenu,
+	CameraPlane,
+	CameraX,
+	FixedCameraToCurrentScreen,
+	GameIdle,
+	Side
 }

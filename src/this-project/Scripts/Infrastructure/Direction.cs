@@ -3,5 +3,7 @@ public enum Direction
 	Floor,
 	Roof,
 	Left,
-	Right
+	Right,
+	Up,
+	Down
 }

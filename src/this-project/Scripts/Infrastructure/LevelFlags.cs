@@ -2,5 +2,6 @@ public enum LevelFlags
 {
 	Normal,
 	AfterTutorial,
-	Challenge
+	Challenge,
+	Default
 }

@@ -8,5 +8,7 @@ public enum PaletteState
 	ChoosingColor,
 	HideColors,
 	HidePaletteUnfolded,
-	ShowPaletteFolded
+	ShowPaletteFolded,
+	Folded,
+	Hide
 }

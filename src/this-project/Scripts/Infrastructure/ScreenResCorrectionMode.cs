@@ -2,5 +2,6 @@ public enum ScreenResCorrectionMode
 {
 	Above,
 	Center,
-	Below
+	Below,
+	Mid
 }

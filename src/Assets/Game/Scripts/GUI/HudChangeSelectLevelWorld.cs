@@ -19,10 +19,10 @@ public class VD_HudChangeSelectLevelWorld : VD_HudMenuButton {
 		if(selected) {
 			if(hudManager.GetKeyboardPressed(true)) {
 				if(moveDirection == BackgroundMoveDirection.ToLeftLevel && hudManager.GetLastDirectionMove() == THudDirections.Left) {
-					DoClick();
+					DoClick(2);
 				}
 				if(moveDirection == BackgroundMoveDirection.ToRightLevel && hudManager.GetLastDirectionMove() == THudDirections.Right) {
-					DoClick();
+					DoClick(2);
 				}
 			}
 		}
@@ -33,10 +33,10 @@ public class VD_HudChangeSelectLevelWorld : VD_HudMenuButton {
 		if(isSelected) {
 			if(hudManager.GetKeyboardPressed(true)) {
 				if(moveDirection == BackgroundMoveDirection.ToLeftLevel && hudManager.GetLastDirectionMove() == THudDirections.Left) {
-					DoClick();
+					DoClick(2);
 				}
 				if(moveDirection == BackgroundMoveDirection.ToRightLevel && hudManager.GetLastDirectionMove() == THudDirections.Right) {
-					DoClick();
+					DoClick(2);
 				}
 			}
 		}

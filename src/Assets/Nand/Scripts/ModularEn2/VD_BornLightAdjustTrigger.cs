@@ -17,6 +17,6 @@ public class VD_BornLightAdjustTrigger : VD_LogicBornTrigger
 	public override void OnUpdateActivated()
 	{
 		base.OnUpdateActivated();
-		bornLight.SetHidden(hideLight);
+		bornLight.SetHidden(hideLight, false);
 	}
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LibGameXml;
 
 public class VD_MinigameVaccumoreLogic : VD_MiniGameController 
 {	

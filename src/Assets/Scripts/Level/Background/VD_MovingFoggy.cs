@@ -172,7 +172,7 @@ public class VD_MovingFoggy : VD_Logic
 			renderer.enabled = false;
 			
 			if(rotating) {
-				Quaternion rot = Quaternion.Euler(new Vector3(0.0f, 180.0f, Random.value*360.0f));
+				Quaternion rot = Quaternion.Euler(new Vector3(0.0f, 180.0f, UnityEngine.Random.value*360.0f));
 				transform.rotation = rot;
 			}
 			

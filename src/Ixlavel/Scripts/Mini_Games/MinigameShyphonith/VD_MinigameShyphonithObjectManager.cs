@@ -109,7 +109,7 @@ public class VD_MinigameShyphonithObjectManager : VD_Logic {
 
             if (lProbabilidad < RangoProbabilidadTarget) {
                 for (int i = 0; i < mTargetsList.Count; i++) {
-                    if (mTargetsList[i].GetCurrentState() == VD_Logic.LogicState.Disactivated) {
+                    if (mTargetsList[i].GetCurrentState() == LogicState.Disactivated) {
                         lLogicElement = mTargetsList[i];
                         break;
                     }
@@ -117,7 +117,7 @@ public class VD_MinigameShyphonithObjectManager : VD_Logic {
             }
             else if (lProbabilidad < RangoProbabilidadBonus) {
                 for (int i = 0; i < mBonusList.Count; i++) {
-                    if (mBonusList[i].GetCurrentState() == VD_Logic.LogicState.Disactivated) {
+                    if (mBonusList[i].GetCurrentState() == LogicState.Disactivated) {
                         lLogicElement = mBonusList[i];
                         break;
                     }

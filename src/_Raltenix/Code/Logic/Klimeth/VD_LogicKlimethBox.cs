@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using MiniJSON;
 
 public class VD_LogicKlimethBox : VD_LogicWithGraphicsDisplacementController
 {

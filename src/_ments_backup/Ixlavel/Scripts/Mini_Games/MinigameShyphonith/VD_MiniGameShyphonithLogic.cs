@@ -153,7 +153,7 @@ public class VD_MiniGameShyphonithLogic : VD_MiniGameController {
 
     public void LateReset() {
 
-        mHudFlash.SetColor(VD_MiniGameController.LoadingColor.White);
+        mHudFlash.SetColor(LoadingColor.White);
         mHudFlash.Hide();
         mBoomFlash.Hide();
 

@@ -1,0 +1,66 @@
+// Stand-in for the Unity engine: UnityEngine.Texture and Texture2D (a Color[] pixel buffer). Draws nothing; plays nothing.
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+		public virtual int width { get { return 0; } }
+		public virtual int height { get { return 0; } }
+	}
+
+	public sealed class Texture2D : Texture
+	{
+		int mWidth;
+		int mHeight;
+		// Row by row from the bottom-left corner, as in Unity.
+		Color[] mPixels;
+
+		public Texture2D(int width, int height)
+		{
+			mWidth = width;
+			mHeight = height;
+			mPixels = new Color[width * height];
+		}
+
+		public override int width { get { return mWidth; } }
+		public override int height { get { return mHeight; } }
+
+		// Coordinates outside the texture wrap around (repeat mode).
+		public Color GetPixel(int x, int y)
+		{
+			return mPixels[Wrap(y, mHeight) * mWidth + Wrap(x, mWidth)];
+		}
+
+		public void SetPixel(int x, int y, Color color)
+		{
+			mPixels[Wrap(y, mHeight) * mWidth + Wrap(x, mWidth)] = color;
+		}
+
+		static int Wrap(int v, int size)
+		{
+			v %= size;
+			return v < 0 ? v + size : v;
+		}
+
+		public Color[] GetPixels()
+		{
+			return (Color[])mPixels.Clone();
+		}
+
+		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+		{
+			Color[] block = new Color[blockWidth * blockHeight];
+			for (int j = 0; j < blockHeight; j++)
+				System.Array.Copy(mPixels, (y + j) * mWidth + x, block, j * blockWidth, blockWidth);
+			return block;
+		}
+
+		public void SetPixels(Color[] colors)
+		{
+			System.Array.Copy(colors, mPixels, mPixels.Length);
+		}
+
+		public void Apply()
+		{
+		}
+	}
+}

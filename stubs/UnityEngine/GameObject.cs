@@ -101,7 +101,7 @@ namespace UnityEngine
 		{
 			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type required in new Type[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (required != null && GetComponent(required) == null)
+					if (required != null && typeof(Component).IsAssignableFrom(required) && GetComponent(required) == null)
 						AddComponent(required);
 			Component c = Attach(componentType);
 			if (c is MonoBehaviour)

@@ -195,7 +195,7 @@ public class VD_LogicCheckPoint : VD_LogicBornTrigger
 			radiumQuad = new VD_Quad(new Vector3((radiumQuad.rightBound+radiumQuad.leftBound)*0.5f,(radiumQuad.bottomBound+radiumQuad.topBound)*0.5f,0), Mathf.Abs(radiumQuad.rightBound-radiumQuad.leftBound), Mathf.Abs(radiumQuad.topBound-radiumQuad.bottomBound));
 		}
 
-		bool finishedPhysicsUpdate = physicsManager.RemovePaintingsOutsideQuad(RemovePaintingsMode.GraphicsAndPhysics, radiumQuad, true, true, -1, null);
+		bool finishedPhysicsUpdate = physicsManager.RemovePaintingsOutsideQuad(RemovePaintingsMode.GraphicsAndPhysics, radiumQuad, true, true, -1, null, false);
 		return finishedPhysicsUpdate;
 	}
 
@@ -225,7 +225,7 @@ public class VD_LogicCheckPoint : VD_LogicBornTrigger
 
 			radiumQuad = new VD_Quad(new Vector3((radiumQuad.rightBound+radiumQuad.leftBound)*0.5f,(radiumQuad.bottomBound+radiumQuad.topBound)*0.5f,0), Mathf.Abs(radiumQuad.rightBound-radiumQuad.leftBound), Mathf.Abs(radiumQuad.topBound-radiumQuad.bottomBound));
 		}
-		bool finishedPhysicsUpdate = physicsManager.RemovePaintingsInsideQuad(removePaintMode, radiumQuad, true, false, quadSize*0.5f, this);
+		bool finishedPhysicsUpdate = physicsManager.RemovePaintingsInsideQuad(removePaintMode, radiumQuad, true, false, quadSize*0.5f, this, false);
 
 		if(removePaintMode == RemovePaintingsMode.Physics)
 		{

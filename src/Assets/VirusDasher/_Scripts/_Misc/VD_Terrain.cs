@@ -929,7 +929,7 @@ public class VD_Terrain : MonoBehaviour{
 
 	private bool FitsTerrainLine(int x, int y, int objectWidth, int xleft, int xright, out TerrainColor colorCollisionPixel, out Vector2 colorCollisionPixelPosition){
 		
-		int rowLastBlockIndex=0;
+		int rowLastBlockIndex=FindCurrentRowsBlock(x,y);
 
 		colorCollisionPixelPosition= Vector2.zero;
 		
@@ -1041,6 +1041,224 @@ public class VD_Terrain : MonoBehaviour{
 		terrainH = CalculateTerrainH(pixelH);
 		
 		return collision;
+	}
+	
+	//Como CheckRoof, pero bajando: busca el suelo entre y0 e y1 bajo el objeto. En blanco no hay colisión.
+	public bool CheckFloor(int x, int y0, int y1, float objectWidth, float objectHeight, bool isGrounded, int maxAngleHeight, out TerrainColor colorCollision, out float terrainH, out int pixelH, out int terrainAngle, out bool isAtBorderLeft, out bool isAtBorderRight, out Vector2 colorCollisionPixel, out bool isSlidingLeft, out bool isSlidingRight){
+		
+		colorCollisionPixel = Vector2.zero;
+		
+		int j;
+		
+		x = CorrectX(x);
+		y0 = CorrectY(y0);
+		y1 = CorrectY(y1);
+		
+		colorCollision=TerrainColor.White;
+		
+		int objectWidthPixel =(int) (objectWidth*worldToTerrainPixelFactor.x)-2;
+		
+		if(objectWidthPixel<0){
+			objectWidthPixel=1;
+		}
+		
+		int xleft = x-objectWidthPixel/2;
+		int xright = x+objectWidthPixel/2;
+		
+		int xleftCorr = x-objectWidthPixel/2;
+		xleftCorr = CorrectX(xleftCorr);
+		
+		pixelH = y0;
+		
+		bool collision=false;
+		
+		for(j=y0; j>=y1 &&!collision && j>=0 && j< terrainReader.currentHeight ; j--){
+			collision = !FitsTerrainLine(xleftCorr,j, objectWidthPixel, xleft, xright, out colorCollision, out colorCollisionPixel) && colorCollision!=TerrainColor.White;
+			
+			if(!collision){
+				pixelH =pixelH-1;
+			}
+		}
+		
+		//Si andando ya estábamos dentro del terreno (una pendiente), subimos hasta salir, como mucho maxAngleHeight pixeles.
+		if(collision && isGrounded && pixelH==y0){
+			TerrainColor colorCollisionAbove;
+			Vector2 colorCollisionPixelAbove;
+			
+			while(pixelH<y0+maxAngleHeight && pixelH+1< terrainReader.currentHeight && !FitsTerrainLine(xleftCorr,pixelH+1, objectWidthPixel, xleft, xright, out colorCollisionAbove, out colorCollisionPixelAbove) && colorCollisionAbove!=TerrainColor.White){
+				pixelH =pixelH+1;
+				colorCollision = colorCollisionAbove;
+				colorCollisionPixel = colorCollisionPixelAbove;
+			}
+		}
+		
+		terrainAngle = GetTerrainAngleTopSearchingForBlack(x, pixelH+1);
+		
+		pixelH = pixelH+1;
+		
+		terrainH = CalculateTerrainH(pixelH);
+		
+		//En un borde el suelo solo está bajo uno de los lados del objeto: isAtBorderLeft si está bajo el izquierdo.
+		bool floorLeft = collision && HasFloorUnder(xleft, pixelH-1, maxAngleHeight);
+		bool floorRight = collision && HasFloorUnder(xright, pixelH-1, maxAngleHeight);
+		
+		isAtBorderLeft = floorLeft && !floorRight;
+		isAtBorderRight = floorRight && !floorLeft;
+		
+		//Colgando de un borde que cae en pendiente, el objeto resbala hacia el hueco.
+		isSlidingRight = isAtBorderLeft && NearAnglesAreSlope(Direction.Left, CorrectX(xleft), pixelH);
+		isSlidingLeft = isAtBorderRight && NearAnglesAreSlope(Direction.Right, CorrectX(xright), pixelH);
+		
+		return collision;
+	}
+	
+	//Avanzando hacia la derecha de x0 a x1 con los pies en y: devuelve si se puede avanzar y si no, hasta dónde (terrainX, pixelX) y contra qué.
+	public bool CanAdvanceRight(int x0, int x1, int y, bool isGrounded, int maxAngleHeight, float maxTerrainAngle, float objectWidth, float objectHeight, out float terrainX, out int pixelX, out TerrainColor colorCollision, out bool isLessThanQuarterHeightCollisionAux, out bool isLessThanQuarterHeightCollision, out bool isLessThanQuarterHeightCollisionTop, out Vector2 colorCollisionPixel){
+		
+		colorCollisionPixel = Vector2.zero;
+		
+		int i;
+		
+		int objectWidthPixel =(int) (objectWidth*worldToTerrainPixelFactor.x)-2;
+		
+		if(objectWidthPixel<0){
+			objectWidthPixel=1;
+		}
+		
+		int objectHeightPixel = (int)(objectHeight*worldToTerrainPixelFactor.y);
+		
+		y = CorrectY(y);
+		int ytop = CorrectY(y+objectHeightPixel);
+		
+		x0 = CorrectX(x0+objectWidthPixel/2);
+		x1 = CorrectX(x1+objectWidthPixel/2);
+		
+		colorCollision=TerrainColor.White;
+		
+		pixelX = x0;
+		
+		bool collision=false;
+		int wallTop=y;
+		int wallAngle=0;
+		
+		for(i=x0; i<=x1 &&!collision; i++){
+			collision = !FitsTerrainColumn(i, y, ytop, isGrounded, maxAngleHeight, maxTerrainAngle, out colorCollision, out colorCollisionPixel, out wallTop, out wallAngle);
+			
+			if(!collision){
+				pixelX =pixelX+1;
+			}
+		}
+		
+		pixelX = pixelX-objectWidthPixel/2-1;
+		
+		terrainX = CalculateTerrainX(pixelX);
+		
+		isLessThanQuarterHeightCollisionAux = collision && wallTop-y < objectHeightPixel/4;
+		isLessThanQuarterHeightCollision = isLessThanQuarterHeightCollisionAux && Mathf.Abs(wallAngle) < maxTerrainAngle;
+		isLessThanQuarterHeightCollisionTop = collision && colorCollisionPixel.y-y > objectHeightPixel*3/4;
+		
+		return !collision;
+	}
+	
+	//Como CanAdvanceRight, hacia la izquierda.
+	public bool CanAdvanceLeft(int x0, int x1, int y, bool isGrounded, int maxAngleHeight, float maxTerrainAngle, float objectWidth, float objectHeight, out float terrainX, out int pixelX, out TerrainColor colorCollision, out bool isLessThanQuarterHeightCollisionAux, out bool isLessThanQuarterHeightCollision, out bool isLessThanQuarterHeightCollisionTop, out Vector2 colorCollisionPixel){
+		
+		colorCollisionPixel = Vector2.zero;
+		
+		int i;
+		
+		int objectWidthPixel =(int) (objectWidth*worldToTerrainPixelFactor.x)-2;
+		
+		if(objectWidthPixel<0){
+			objectWidthPixel=1;
+		}
+		
+		int objectHeightPixel = (int)(objectHeight*worldToTerrainPixelFactor.y);
+		
+		y = CorrectY(y);
+		int ytop = CorrectY(y+objectHeightPixel);
+		
+		x0 = CorrectX(x0-objectWidthPixel/2);
+		x1 = CorrectX(x1-objectWidthPixel/2);
+		
+		colorCollision=TerrainColor.White;
+		
+		pixelX = x0;
+		
+		bool collision=false;
+		int wallTop=y;
+		int wallAngle=0;
+		
+		for(i=x0; i>=x1 &&!collision; i--){
+			collision = !FitsTerrainColumn(i, y, ytop, isGrounded, maxAngleHeight, maxTerrainAngle, out colorCollision, out colorCollisionPixel, out wallTop, out wallAngle);
+			
+			if(!collision){
+				pixelX =pixelX-1;
+			}
+		}
+		
+		pixelX = pixelX+objectWidthPixel/2+1;
+		
+		terrainX = CalculateTerrainX(pixelX);
+		
+		isLessThanQuarterHeightCollisionAux = collision && wallTop-y < objectHeightPixel/4;
+		isLessThanQuarterHeightCollision = isLessThanQuarterHeightCollisionAux && Mathf.Abs(wallAngle) < maxTerrainAngle;
+		isLessThanQuarterHeightCollisionTop = collision && colorCollisionPixel.y-y > objectHeightPixel*3/4;
+		
+		return !collision;
+	}
+	
+	//Mira si la columna x está libre entre y0 e y1. Si no, devuelve el primer pixel de terreno desde abajo, su color, y la altura y el ángulo
+	//de arriba de ese terreno. Yendo por el suelo, una pendiente suave que sale de los pies (menos de maxAngleHeight y de maxTerrainAngle) no para.
+	private bool FitsTerrainColumn(int x, int y0, int y1, bool isGrounded, int maxAngleHeight, float maxTerrainAngle, out TerrainColor colorCollisionPixel, out Vector2 colorCollisionPixelPosition, out int terrainTop, out int terrainAngle){
+		
+		TerrainBit[] column = terrainReader.terrainInfo.columns[x].l;
+		
+		int j=FindCurrentColumnsBlock(x,y0);
+		
+		colorCollisionPixelPosition = Vector2.zero;
+		terrainTop = y0;
+		terrainAngle = 0;
+		
+		if(column[j].color=='w'){
+			if(column[j].end>=y1){
+				colorCollisionPixel = TerrainColor.White;
+				
+				return true;
+			}
+			j++;
+		}
+		
+		colorCollisionPixel = (TerrainColor) column[j].color;
+		colorCollisionPixelPosition.x = x;
+		colorCollisionPixelPosition.y = column[j].origin>y0 ? column[j].origin : y0;
+		
+		int k=j;
+		while(k+1<column.Length && column[k+1].color!='w'){
+			k++;
+		}
+		terrainTop = column[k].end;
+		terrainAngle = column[k].angleTop;
+		
+		if(isGrounded && column[j].origin<=y0 && terrainTop-y0<maxAngleHeight && Mathf.Abs(terrainAngle)<maxTerrainAngle){
+			colorCollisionPixel = TerrainColor.White;
+			
+			return true;
+		}
+		
+		return false;
+	}
+	
+	//Hay suelo bajo el pixel x si en su columna hay terreno en y o como mucho maxAngleHeight pixeles más abajo.
+	private bool HasFloorUnder(int x, int y, int maxAngleHeight){
+		x = CorrectX(x);
+		y = CorrectY(y);
+		
+		int j=FindCurrentColumnsBlock(x,y);
+		
+		TerrainBit terrainBit = terrainReader.terrainInfo.columns[x].l[j];
+		
+		return terrainBit.color!='w' || (j>0 && y-terrainBit.origin<maxAngleHeight);
 	}
 	
 	public bool NearAnglesAreSlope(Direction direction, int x, int y){

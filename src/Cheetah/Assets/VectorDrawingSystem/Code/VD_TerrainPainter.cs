@@ -55,7 +55,7 @@ public class VD_TerrainPainter : MonoBehaviour
 		float removeSpeed,
 		float removingDistanceRadium,
 		bool isPermanent,
-		float zDisplacement
+		float zDisplacement = 0
 	)
 	{
 		InitializeTerrainPainter(

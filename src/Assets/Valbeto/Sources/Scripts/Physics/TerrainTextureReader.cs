@@ -207,6 +207,7 @@ public class TerrainTextureReader{
 				
 			}
 		}
+		terrainInfo.RefreshLines(minX,maxX,minY,maxY);
 		return repaintCount;
 	}
 	public void RestoreTerrainColor(){
@@ -234,6 +235,7 @@ public class TerrainTextureReader{
 					
 				}
 			}
+			terrainInfo.RefreshLines(0,currentWidth-1,0,currentHeight-1);
 		}
 	}
 	void FlushRead(){
@@ -262,6 +264,7 @@ public class TerrainTextureReader{
 	public void SetTerrainColor(int x,int y,TerrainColor terrainColor){
 		terrainChared[x+y*currentWidth]=TerrainColorToChar(terrainColor,
 			TerrainTextureReader.CharToTerrainBorder(terrainChared[x+y*currentWidth]));
+		terrainInfo.RefreshLines(x,x,y,y);
 	}
 	public char GetTerrainSettings(int x,int y){
 		return terrainChared[x+y*currentWidth];

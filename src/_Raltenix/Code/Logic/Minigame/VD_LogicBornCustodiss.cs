@@ -1,0 +1,128 @@
+using UnityEngine;
+
+/// <summary>
+/// A Born of the Custodiss minigame. The object manager walks its physics from side to side and makes it jump
+/// when the Custodiss hits the floor; this logic animates it.
+/// </summary>
+public class VD_LogicBornCustodiss : VD_LogicWithGraphicsDisplacementController
+{
+	private VD_PhysicsCharacter physicsComponent;
+	private VD_GraphicsSpriteWithMultipleAtlas sprite;
+	private bool hasToJump;
+	private bool isLookingRight;
+	
+	public override void Initialize()
+	{
+		physicsComponent = GetComponentInChildren<VD_PhysicsCharacter>();
+		sprite = GetComponentInChildren<VD_GraphicsSpriteWithMultipleAtlas>();
+		
+		base.Initialize();
+	}
+	
+	public override void Reset()
+	{
+		hasToJump = false;
+		
+		base.Reset();
+	}
+	
+	public override void Pause()
+	{
+		sprite.Pause();
+		base.Pause();
+	}
+	
+	public override void Unpause()
+	{
+		sprite.Unpause();
+		base.Unpause();
+	}
+	
+	// The object manager has already made its physics jump
+	public void Jump()
+	{
+		hasToJump = true;
+	}
+	
+	protected override LogicState UpdateState()
+	{
+		switch(currentState)
+		{
+			case LogicState.Idle:
+				if(hasToJump)
+				{
+					return LogicState.JumpRising;
+				}
+				if(physicsComponent.HasTriedToMove())
+				{
+					return LogicState.Walk;
+				}
+				break;
+				
+			case LogicState.Walk:
+				if(hasToJump)
+				{
+					return LogicState.JumpRising;
+				}
+				if(physicsComponent.isLookingRight != isLookingRight)
+				{
+					isLookingRight = physicsComponent.isLookingRight;
+					sprite.SetAnimation("Walk", isLookingRight);
+				}
+				break;
+				
+			case LogicState.JumpRising:
+				if(physicsComponent.GetVelocity().y <= 0f)
+				{
+					return LogicState.Fall;
+				}
+				break;
+				
+			case LogicState.Fall:
+				if(physicsComponent.IsGrounded())
+				{
+					return LogicState.Landing;
+				}
+				break;
+				
+			case LogicState.Landing:
+				if(sprite.IsAnimationDone())
+				{
+					return LogicState.Walk;
+				}
+				break;
+		}
+		
+		return currentState;
+	}
+	
+	protected override void ChangeState(LogicState newState)
+	{
+		switch(newState)
+		{
+			case LogicState.Idle:
+				sprite.SetAnimation("Idle", physicsComponent.isLookingRight);
+				break;
+				
+			case LogicState.Walk:
+				isLookingRight = physicsComponent.isLookingRight;
+				sprite.SetAnimation("Walk", isLookingRight);
+				break;
+				
+			case LogicState.JumpRising:
+				hasToJump = false;
+				sprite.SetAnimation("JumpRising", physicsComponent.isLookingRight);
+				break;
+				
+			case LogicState.Fall:
+				sprite.SetAnimation("Fall", physicsComponent.isLookingRight);
+				break;
+				
+			case LogicState.Landing:
+				sprite.SetAnimation("Land", physicsComponent.isLookingRight);
+				break;
+		}
+		
+		base.ChangeState(newState);
+	}
+}

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class VD_LogicCustodiesEye : VD_Logic {
+public class VD_LogicCustodissEyeCustodiss : VD_Logic {
 
 	public float elipseX = 40f;
 	public float elipseY = 20f;

@@ -89,11 +89,37 @@ namespace UnityEngine
 		internal Component Attach(Type type)
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
+			if (c is MonoBehaviour)
+				SerializedDefaults(c, 0);
 			c.owner = this;
 			components.Add(c);
 			if (inScene && c is MonoBehaviour)
 				EngineHost.behaviours.Add((MonoBehaviour)c);
 			return c;
+		}
+
+		// As Unity's serializer does, public fields left null get empty strings, arrays and lists, and new
+		// instances of [Serializable] classes.
+		static void SerializedDefaults(object o, int depth)
+		{
+			foreach (System.Reflection.FieldInfo f in o.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+			{
+				if (f.IsNotSerialized || f.IsInitOnly || f.GetValue(o) != null)
+					continue;
+				Type t = f.FieldType;
+				if (t == typeof(string))
+					f.SetValue(o, "");
+				else if (t.IsArray)
+					f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+					f.SetValue(o, Activator.CreateInstance(t));
+				else if (depth < 7 && t.IsClass && t.IsSerializable && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+				{
+					object v = Activator.CreateInstance(t);
+					SerializedDefaults(v, depth + 1);
+					f.SetValue(o, v);
+				}
+			}
 		}
 
 		// Components named by [RequireComponent] on the class (or a base class) are added first if missing.

@@ -2050,7 +2050,6 @@ public class VD_GameWorldManager:VD_Manager
     private void Update()
     {
         float dt = Time.deltaTime;
-        profileManager.Update();
 
         if (hasMaxDate && DateTime.Now > maxDate)
         {

@@ -13,6 +13,12 @@ public class VD_GraphicsSprite : VD_GraphicsComponent
 	private float defaultWidth;
 	private float defaultHeight;
 	
+	// The level reset reaches sprites that were never initialized (the brush manager's)
+	void Awake()
+	{
+		sprite = GetComponent<PackedSprite>();
+	}
+	
 	public override void Initialize()
 	{
 		base.Initialize();

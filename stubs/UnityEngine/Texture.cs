@@ -19,6 +19,9 @@ namespace UnityEngine
 			mWidth = width;
 			mHeight = height;
 			mPixels = new Color[width * height];
+			// Unity fills a new texture with grey (205, 205, 205, 205).
+			for (int i = 0; i < mPixels.Length; i++)
+				mPixels[i] = new Color(205f / 255f, 205f / 255f, 205f / 255f, 205f / 255f);
 		}
 
 		public override int width { get { return mWidth; } }

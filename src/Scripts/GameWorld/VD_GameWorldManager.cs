@@ -394,7 +394,7 @@ public class VD_GameWorldManager:VD_Manager
 
     public void OpenURL(WebLinks link)
     {
-        System.Diagnostics.Process.Start(GetLink(link));
+        Application.OpenURL(GetLink(link));
         Screen.lockCursor = false;
     }
 
@@ -2051,7 +2051,7 @@ public class VD_GameWorldManager:VD_Manager
     {
         float dt = Time.deltaTime;
 
-        if (hasMaxDate && DateTime.Now > maxDate)
+        if (hasMaxDate && canStartUpdating && DateTime.Now > maxDate)
         {
             Application.Quit();
             canStartUpdating = false;

@@ -16,6 +16,7 @@ public class VD_MiniGameCrawlaggarLogic : VD_MiniGameController
 		base.Initialize();
 
 		mPlayerPhysics = GameObject.Find("CrawlaggarMinigame").GetComponentInChildren<VD_PhysicsCharacterCrawlaggarMinigame>();
+		mPlayerPhysics.Initialize();
 
 		mScreensManager = FindObjectOfType(typeof(VD_MiniGameCrawLaggarScreensManager)) as VD_MiniGameCrawLaggarScreensManager;
 		mScreensManager.Initialize();

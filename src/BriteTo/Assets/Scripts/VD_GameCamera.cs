@@ -221,6 +221,9 @@ public class VD_GameCamera : VD_Manager{
         if(gameWorldManager == null){
             gameWorldManager = FindObjectOfType(typeof(VD_GameWorldManager)) as VD_GameWorldManager;
         }
+        if(mBrushManager == null){
+            mBrushManager = FindObjectOfType(typeof(VD_BrushManager)) as VD_BrushManager;
+        }
         isTransitioning	= false;	
         percTransition = 0;
         CreateStuffForCameraMode();

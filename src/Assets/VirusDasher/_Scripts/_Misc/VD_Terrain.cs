@@ -1080,8 +1080,8 @@ public class VD_Terrain : MonoBehaviour{
 			}
 		}
 		
-		//Si andando ya estábamos dentro del terreno (una pendiente), subimos hasta salir, como mucho maxAngleHeight pixeles.
-		if(collision && isGrounded && pixelH==y0){
+		//Si andando ya estábamos dentro del terreno (una pendiente, bajo el centro del objeto), subimos hasta salir, como mucho maxAngleHeight pixeles.
+		if(collision && isGrounded && pixelH==y0 && terrainReader.terrainInfo.columns[x].l[FindCurrentColumnsBlock(x,y0)].color!='w'){
 			TerrainColor colorCollisionAbove;
 			Vector2 colorCollisionPixelAbove;
 			

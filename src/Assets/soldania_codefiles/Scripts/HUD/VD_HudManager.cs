@@ -248,7 +248,7 @@ public class VD_HudManager : VD_Manager
         float relation = (float)Screen.width / (float)Screen.height;
 
         x *= GetHudCamera().orthographicSize * 2.0f * relation / (float)Screen.width;
-        x -= VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().x - VD_ConfigurationManager.GetInstance().GetGameSize().x;
+        x -= (VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().x - VD_ConfigurationManager.GetInstance().GetGameSize().x) * 0.5f;
 
         // Clamp
         if (x < 0.0f)
@@ -267,7 +267,7 @@ public class VD_HudManager : VD_Manager
     public float ScreenToHudClickY(float y)
     {
         y *= GetHudCamera().orthographicSize * 2.0f / (float)Screen.height;
-        y -= VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().y - VD_ConfigurationManager.GetInstance().GetGameSize().y;
+        y -= (VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().y - VD_ConfigurationManager.GetInstance().GetGameSize().y) * 0.5f;
 
         // Clamp
         if (y < 0)

@@ -23,6 +23,7 @@ public class VD_LogicKlimethBox : VD_LogicWithGraphicsDisplacementController
 	{
 		audioManager = FindObjectOfType(typeof(VD_AudioManager)) as VD_AudioManager;
 		physics = transform.GetComponentInChildren<VD_PhysicsMovable>();
+		physics.Initialize();
 		sprite = transform.GetComponentInChildren<VD_GraphicsSprite>();
 		mBoxRenderer = transform.FindChild( "BoxGraphics" ).renderer;
 		mPlayer = FindObjectOfType( typeof(VD_LogicPlayerKlimeth) ) as VD_LogicPlayerKlimeth;

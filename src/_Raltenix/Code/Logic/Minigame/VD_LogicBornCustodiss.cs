@@ -44,6 +44,18 @@ public class VD_LogicBornCustodiss : VD_LogicWithGraphicsDisplacementController
 		hasToJump = true;
 	}
 	
+	// Smashed by the Custodiss: gone from the round (the object manager shows it again), which counts it once
+	public override void KillIt(Dying wayToDie)
+	{
+		base.KillIt(wayToDie);
+		Renderer shown = GetComponentInChildren<Renderer>();
+		if(shown.enabled)
+		{
+			shown.enabled = false;
+			(FindObjectOfType(typeof(VD_MiniGameCustodissLogic)) as VD_MiniGameCustodissLogic).SetKillTarget();
+		}
+	}
+	
 	protected override LogicState UpdateState()
 	{
 		switch(currentState)

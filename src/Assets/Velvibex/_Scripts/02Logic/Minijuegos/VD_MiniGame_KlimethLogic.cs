@@ -116,8 +116,8 @@ public class VD_MiniGameKlimethLogic : VD_MiniGameController
 					}
 				}
 				
-				// WE ARE NOT MOVING, THEN WE STOP THE MOVEMENT.
-				if(!movement)
+				// WE ARE NOT MOVING, THEN WE STOP THE MOVEMENT (unless the mouse button moves Klimeth, in ProcessMouseInput).
+				if(!movement && !Input.GetMouseButton(0))
 				{
 					mPlayerKlimeth.DoWalkMovement(MoveDirection.Stop, 0.0f);
 				}

@@ -169,10 +169,12 @@ public static class GameBoot {
 	
 	/// <summary>
 	/// Boots as the Unity player does: runs frames until the starting level has loaded, or maxFrames pass.
+	/// configure may change the prefabs first, as a build with other Inspector values would.
 	/// Returns whether the level loaded with no exception; print hears what each step did.
 	/// </summary>
-	public static bool Boot(Action<string> print, int maxFrames = 200) {
+	public static bool Boot(Action<string> print, Action<VD_GameLoader> configure = null, int maxFrames = 200) {
 		VD_GameLoader loader = Build();
+		if (configure != null) configure(loader);
 		int lastStep = -1;
 		for (int frame = 0; frame < maxFrames && !EngineHost.QuitRequested; frame++) {
 			int errors = EngineHost.Exceptions.Count;

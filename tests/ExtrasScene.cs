@@ -13,23 +13,14 @@ public static class ExtrasScene {
 	// The demo build: levels 101 and 103 only (102 is left out), named as the story scenes are.
 	public static readonly int[] DemoLevels = { 101, 103 };
 	
-	public static string NewSaveFolder() {
-		string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		return folder;
-	}
-	
 	/// <summary>
 	/// Boots as GameFixture.Boot does, with these Inspector values on the game world manager's prefab, and a save
 	/// folder that may already hold saved games. Stops early if the game quits.
 	/// </summary>
 	public static void Boot(Action<VD_GameWorldManager> inspector, string saveFolder = null) {
-		EngineHost.Reset();
-		EngineHost.PersistentDataPath = saveFolder ?? NewSaveFolder();
-		Screen.SetResolution(1280, 720, false);
-		VD_GameLoader loader = GameBoot.Build();
-		if (inspector != null) inspector(((GameObject) loader.gameWorldManagerPrefab).GetComponent<VD_GameWorldManager>());
-		for (int i = 0; i < 200 && Application.loadedLevelName != "Menu" && !EngineHost.QuitRequested; i++) EngineHost.RunFrame();
+		GameFixture.Start(loader => {
+			if (inspector != null) inspector(((GameObject) loader.gameWorldManagerPrefab).GetComponent<VD_GameWorldManager>());
+		}, saveFolder);
 	}
 	
 	public static void Demo(VD_GameWorldManager world) {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,12 +9,25 @@ using Xunit;
 /// </summary>
 public static class GameFixture {
 	
-	public static void Boot() {
+	public static void Boot(Action<VD_GameLoader> configure = null, string saveFolder = null) {
+		Assert.True(Start(configure, saveFolder), string.Join("\n", EngineHost.Log));
+	}
+	
+	// A new run of the game on that save folder (a new one if null), with the prefabs as configure leaves them; whether
+	// the boot loaded the starting level with no exception.
+	public static bool Start(Action<VD_GameLoader> configure, string saveFolder) {
+		// A new run starts without the configuration manager that the last one made (a static singleton).
+		typeof(VD_ConfigurationManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		EngineHost.Reset();
-		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(EngineHost.PersistentDataPath);
+		EngineHost.PersistentDataPath = saveFolder ?? NewSaveFolder();
 		Screen.SetResolution(1280, 720, false);
-		Assert.True(GameBoot.Boot(line => { }), string.Join("\n", EngineHost.Log));
+		return GameBoot.Boot(line => { }, configure);
+	}
+	
+	public static string NewSaveFolder() {
+		string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		return folder;
 	}
 	
 	public static T Find<T>() where T : UnityEngine.Object {

@@ -13,7 +13,7 @@ public class LinksDemoDebugTests {
 	
 	// A saved game: profile 0 (level 103) with this time played and these other elements, and the meta data that selects it.
 	static string SavedGame(float timePlayed, string extra = "") {
-		string folder = ExtrasScene.NewSaveFolder();
+		string folder = GameFixture.NewSaveFolder();
 		File.WriteAllText(Path.Combine(folder, "metadata0.xml"), "<metadata><savecount>0</savecount><selectedprofile>0</selectedprofile>"
 			+ "<hasselecteddefaultlanguage>True</hasselecteddefaultlanguage><language>English</language><unlockedoldsongs>False</unlockedoldsongs>"
 			+ "<unlockedinternetlanguage>False</unlockedinternetlanguage><promptedrateapplication>False</promptedrateapplication></metadata>");

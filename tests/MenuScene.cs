@@ -18,7 +18,6 @@ public static class MenuScene {
 	}
 	
 	public static void Boot(bool languageChosen) {
-		NewProcess();
 		GameFixture.Boot();
 		Find<VD_ProfileManager>().hasSelectedDefaultLanguage = languageChosen;
 	}
@@ -39,18 +38,8 @@ public static class MenuScene {
 	
 	// Quits and starts the game again on the same save folder, then loads "Menu" as Open does.
 	public static void Restart(GameState startingState, params Action[] screens) {
-		string saves = EngineHost.PersistentDataPath;
-		NewProcess();
-		EngineHost.Reset();
-		EngineHost.PersistentDataPath = saves;
-		Screen.SetResolution(1280, 720, false);
-		Assert.True(GameBoot.Boot(line => { }), string.Join("\n", EngineHost.Log));
+		GameFixture.Boot(null, EngineHost.PersistentDataPath);
 		Show(startingState, screens);
-	}
-	
-	// A new run of the game starts without the configuration manager that the last one made (a static singleton).
-	static void NewProcess() {
-		typeof(VD_ConfigurationManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 	
 	// Loads "Menu" built with these screens, starting in that state, as far as its VD_LevelLoader's Start.

@@ -32,14 +32,47 @@ public static class GameBoot {
 		return go;
 	}
 	
-	// A HUD element: the Hud layer, with its mesh.
-	public static GameObject MakeHud(string name, Transform parent, params Type[] components) {
+	// An object drawn with a mesh and a blank material.
+	public static GameObject MakeRendered(string name, Transform parent, params Type[] components) {
 		GameObject go = Make(name, parent, components);
-		go.layer = LayerMask.NameToLayer("Hud");
 		if (go.GetComponent<MeshFilter>() == null) go.AddComponent<MeshFilter>();
 		if (go.GetComponent<MeshRenderer>() == null) go.AddComponent<MeshRenderer>();
 		go.renderer.sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
 		return go;
+	}
+	
+	// A HUD element: the Hud layer, with its mesh.
+	public static GameObject MakeHud(string name, Transform parent, params Type[] components) {
+		GameObject go = MakeRendered(name, parent, components);
+		go.layer = LayerMask.NameToLayer("Hud");
+		return go;
+	}
+	
+	// The art that the components' Inspector fields hold (meshes, materials) is blank: a quad, a plain material.
+	static void BlankArt(GameObject go) {
+		foreach (MonoBehaviour component in go.GetComponents<MonoBehaviour>()) {
+			foreach (FieldInfo field in component.GetType().GetFields()) {
+				if (field.FieldType == typeof(Mesh) && field.GetValue(component) == null) field.SetValue(component, Quad(60f, 60f, field.Name));
+				if (field.FieldType == typeof(Material) && field.GetValue(component) == null) field.SetValue(component, new Material(Shader.Find("Unlit/Transparent")));
+			}
+		}
+		foreach (Transform child in go.transform) BlankArt(child.gameObject);
+	}
+	
+	// A quad mesh of that size around its centre.
+	public static Mesh Quad(float width, float height, string name = "Quad") {
+		Mesh mesh = new Mesh();
+		mesh.name = name;
+		float x = width * 0.5f, y = height * 0.5f;
+		mesh.vertices = new Vector3[] { new Vector3(-x, -y, 0f), new Vector3(-x, y, 0f), new Vector3(x, y, 0f), new Vector3(x, -y, 0f) };
+		mesh.uv = new Vector2[] { new Vector2(0f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f), new Vector2(1f, 0f) };
+		mesh.triangles = new int[] { 0, 1, 2, 0, 2, 3 };
+		return mesh;
+	}
+	
+	// A particle prefab: a sprite with the particle logic.
+	static GameObject Particle(string name) {
+		return Prefab(MakeRendered(name, null, typeof(PackedSprite), typeof(VD_GraphicsSprite), typeof(VD_LogicParticle)));
 	}
 	
 	static VD_Brush MakeBrush(string name, Transform parent, TerrainColor color) {
@@ -80,9 +113,10 @@ public static class GameBoot {
 		loader.menuManagerPrefab = Prefab(Make("MenuManager", null, typeof(VD_MenuManager)));
 		
 		GameObject brushManager = Make("BrushManager", null, typeof(VD_BrushManager), typeof(VD_TerrainPainter), typeof(VD_GraphicsSprite));
-		Make("MousePointer", brushManager.transform, typeof(MeshFilter), typeof(MeshRenderer)).renderer.sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
-		Make("Cursor", brushManager.transform, typeof(VD_GraphicsSprite), typeof(VD_LogicCursor));
+		MakeRendered("MousePointer", brushManager.transform);
+		BlankArt(MakeRendered("Cursor", brushManager.transform, typeof(VD_GraphicsSprite), typeof(VD_LogicCursor)));
 		VD_BrushManager brushes = brushManager.GetComponent<VD_BrushManager>();
+		brushes.paintPrefab = Prefab(MakeRendered("Paint", null, typeof(VD_Paint)));
 		brushes.brushPhysicsTexture = new Texture2D(brushes.brushWidth, brushes.brushHeight);
 		brushes.blueBrush = MakeBrush("BlueBrush", brushManager.transform, TerrainColor.Blue);
 		brushes.redBrush = MakeBrush("RedBrush", brushManager.transform, TerrainColor.Red);
@@ -97,6 +131,9 @@ public static class GameBoot {
 		
 		GameObject gameWorldManager = Make("GameWorldManager", null, typeof(VD_GameWorldManager));
 		Make("GameColors", gameWorldManager.transform, typeof(VD_GameColors));
+		foreach (FieldInfo field in typeof(VD_GameWorldManager).GetFields()) {
+			if (field.Name.EndsWith("ParticlePrefab")) field.SetValue(gameWorldManager.GetComponent<VD_GameWorldManager>(), Particle(field.Name));
+		}
 		loader.gameWorldManagerPrefab = Prefab(gameWorldManager);
 		
 		loader.spriteAnimationPumpPrefab = Prefab(Make("SpriteAnimationPump", null, typeof(SpriteAnimationPump)));
@@ -110,6 +147,12 @@ public static class GameBoot {
 		fontResources.NormalTexture = new Texture2D(1, 1);
 		fontResources.NormalFont.material = fontResources.NormalMaterial;
 		EngineHost.RegisterResource("FontResourcesStandard", fonts);
+		// Resources prefabs that each level load takes: the first world's brushes and paint particles.
+		VD_LevelBrushes levelBrushes = Make("BrushesWorld01", null, typeof(VD_LevelBrushes)).GetComponent<VD_LevelBrushes>();
+		foreach (FieldInfo field in typeof(VD_LevelBrushes).GetFields()) field.SetValue(levelBrushes, new Texture2D(256, 256));
+		EngineHost.RegisterResource("BrushesWorld01", levelBrushes.gameObject);
+		EngineHost.RegisterResource("PaintParticleWorld01", Particle("PaintParticleWorld01"));
+		EngineHost.RegisterResource("StickedFloorParticleWorld01", Particle("StickedFloorParticleWorld01"));
 		
 		return loader;
 	}
@@ -151,6 +194,7 @@ public static class GameBoot {
 		}
 		MakeHud("BlackBorderLeftDistorsion", root, typeof(VD_HudBlackBorderDistorsion));
 		MakeHud("BlackBorderRightDistorsion", root, typeof(VD_HudBlackBorderDistorsion));
+		BlankArt(hud);
 		return hud;
 	}
 	

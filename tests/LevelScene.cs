@@ -49,11 +49,7 @@ public static class LevelScene {
 	}
 	
 	static GameObject MakeRendered(string name, Transform parent, params Type[] components) {
-		GameObject go = Make(name, parent, components);
-		if (go.GetComponent<MeshFilter>() == null) go.AddComponent<MeshFilter>();
-		if (go.GetComponent<MeshRenderer>() == null) go.AddComponent<MeshRenderer>();
-		go.renderer.sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
-		return go;
+		return GameBoot.MakeRendered(name, parent, components);
 	}
 	
 	// A sprite with no animations: every animation asked for is done at once.
@@ -97,12 +93,6 @@ public static class LevelScene {
 		physics.blackMaxVelocityFactor = physics.blueMaxVelocityFactor = physics.brownMaxVelocityFactor = 1f;
 		physics.blackFrictionFactor = physics.brownFrictionFactor = physics.whiteFrictionFactor = 1000f;
 		physics.blueFrictionFactor = 100f;
-		VD_BrushManager brushes = GameFixture.Find<VD_BrushManager>();
-		// The paint prefab the terrain painters instantiate is a VD_Paint.
-		brushes.paintPrefab = EngineHost.MakePrefab(MakeRendered("Paint", null, typeof(VD_Paint)));
-		// host/ boots the brush manager without it: its own painter (the paint that flies back when erasing) takes it as
-		// VD_BrushManager.Initialize gives it.
-		brushes.GetComponent<VD_TerrainPainter>().InitializeTerrainPainter(brushes, null, physics, brushes.removingSpeed, brushes.removingDistance, false, 0f);
 		// The palette's place: its elements in the top left corner, a tenth of the HUD; the terrain painter under it covers
 		// the whole HUD, borders included, and takes the touches the palette does not, with both mouse buttons (the right
 		// one erases).
@@ -124,18 +114,6 @@ public static class LevelScene {
 		VD_HudPaletteResetLevel resetLevel = GameFixture.Find<VD_HudPaletteResetLevel>();
 		resetLevel.gameStateWhenPressed = GameState.PauseHudPaletteConfirmResetLevel;
 		resetLevel.priority = 1;
-		// The game cursor is a sprite: host/ leaves out its material.
-		GameFixture.Find<VD_LogicCursor>().renderer.sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
-		// The playing HUD's and the cursor's art (the palette, colour and fast access meshes, atlases): blank, one per field.
-		foreach (MonoBehaviour element in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour))) {
-			if (!(element is VD_HudElement || element is VD_LogicCursor)) continue;
-			foreach (FieldInfo field in element.GetType().GetFields()) {
-				if (field.FieldType == typeof(Mesh) && field.GetValue(element) == null) {
-					field.SetValue(element, MenuScene.Quad(60f, 60f, field.Name));
-				}
-				if (field.FieldType == typeof(Material) && field.GetValue(element) == null) field.SetValue(element, new Material(Shader.Find("Unlit/Transparent")));
-			}
-		}
 	}
 	
 	/// <summary>

@@ -219,46 +219,18 @@ public static class MenuScene {
 		return EngineHost.MakePrefab(go);
 	}
 	
-	static GameObject Particle(string name) {
-		return Prefab(name, typeof(MeshFilter), typeof(MeshRenderer), typeof(PackedSprite), typeof(VD_GraphicsSprite), typeof(VD_LogicParticle));
-	}
-	
-	// The project's prefabs that every level load instantiates (Resources, and prefab fields of the managers' prefabs),
-	// which host/ leaves out; the art is blank.
+	// The project's prefabs that the Menu load takes and host/ leaves out: the menu's song; the art is blank.
 	public static void ProjectAssets() {
-		VD_LevelBrushes brushes = Make("BrushesWorld01", typeof(VD_LevelBrushes)).GetComponent<VD_LevelBrushes>();
-		foreach (FieldInfo field in typeof(VD_LevelBrushes).GetFields()) field.SetValue(brushes, new Texture2D(256, 256));
-		EngineHost.RegisterResource("BrushesWorld01", brushes.gameObject);
-		EngineHost.RegisterResource("PaintParticleWorld01", Particle("PaintParticleWorld01"));
-		EngineHost.RegisterResource("StickedFloorParticleWorld01", Particle("StickedFloorParticleWorld01"));
-		Find<VD_BrushManager>().paintPrefab = Prefab("Paint", typeof(MeshFilter), typeof(MeshRenderer));
-		// The game world manager's particle prefabs (ice, bounce, sticked start, fire, spark, jump, cursor).
-		VD_GameWorldManager gameWorldManager = Find<VD_GameWorldManager>();
-		foreach (FieldInfo field in typeof(VD_GameWorldManager).GetFields()) {
-			if (field.Name.EndsWith("ParticlePrefab")) field.SetValue(gameWorldManager, Particle(field.Name));
-		}
 		// The menu's song, new (HD) and old.
 		foreach (string song in new string[] { "SongMenu", "SongMenuHD" }) {
 			GameObject prefab = Make(song, typeof(AudioSource), typeof(VD_Song));
 			prefab.GetComponent<AudioSource>().clip = new AudioClip();
 			EngineHost.RegisterResource(song, prefab);
 		}
-		// The persistent HUD that host/ builds: the colour bar reads its meshes' corners.
-		VD_HudColorBarCounter colorBar = Find<VD_HudColorBarCounter>();
-		foreach (FieldInfo field in typeof(VD_HudColorBarCounter).GetFields()) {
-			if (field.FieldType == typeof(Mesh)) field.SetValue(colorBar, Quad(1f, 1f));
-		}
 	}
 	
-	// A quad mesh of that size around its centre.
 	public static Mesh Quad(float width, float height, string name = "Quad") {
-		Mesh mesh = new Mesh();
-		mesh.name = name;
-		float x = width * 0.5f, y = height * 0.5f;
-		mesh.vertices = new Vector3[] { new Vector3(-x, -y, 0f), new Vector3(-x, y, 0f), new Vector3(x, y, 0f), new Vector3(x, -y, 0f) };
-		mesh.uv = new Vector2[] { new Vector2(0f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f), new Vector2(1f, 0f) };
-		mesh.triangles = new int[] { 0, 1, 2, 0, 2, 3 };
-		return mesh;
+		return GameBoot.Quad(width, height, name);
 	}
 	
 	/* SCREENS */

@@ -124,6 +124,8 @@ namespace UnityEngine
 			Exceptions.Clear();
 			Input.Reset();
 			Screen.Reset();
+			// Each run after a reset draws the same random numbers.
+			Random.seed = 1;
 		}
 
 		// build creates the level's objects when Application.LoadLevel(name) completes.

@@ -15,6 +15,8 @@ public class LevelJobTests {
 	// Two points on the ground's top, right of where the Born starts.
 	static readonly Vector3 groundA = new Vector3(-250f, LevelScene.GroundTop - 3f, 0f);
 	static readonly Vector3 groundB = new Vector3(-120f, LevelScene.GroundTop - 3f, 0f);
+	// Where a stroke through both ends: the last few units of a stroke are too short a move to paint.
+	static readonly Vector3 strokeEnd = groundB + new Vector3(20f, 0f, 0f);
 	
 	// Opens the palette (Tab) and takes a colour with its key.
 	static void ChooseColour(KeyCode key) {
@@ -53,19 +55,26 @@ public class LevelJobTests {
 		Assert.True(Hud.HasHudElement("HudTerrainPainter"));
 		Assert.Equal(TerrainColor.Black, LevelScene.ColorAt(groundA));
 		
-		LevelScene.Drag(0, groundA, groundB, 20);
+		LevelScene.Drag(0, groundA, strokeEnd, 20);
 		Assert.Equal(TerrainColor.Blue, LevelScene.ColorAt(groundA));
 		Assert.Equal(TerrainColor.Blue, LevelScene.ColorAt(groundB));
 		float left = Brushes.remainingPainting;
 		Assert.True(left < Brushes.maxPainting);
 		
 		// The right button erases while held, then the blue brush is back.
-		LevelScene.Drag(1, groundA, groundB, 20);
+		LevelScene.Drag(1, groundA, strokeEnd, 20);
 		Assert.Equal(TerrainColor.Black, LevelScene.ColorAt(groundA));
 		Assert.Equal(TerrainColor.Black, LevelScene.ColorAt(groundB));
 		Assert.True(Brushes.remainingPainting > left);
 		GameFixture.Frames(2);
 		Assert.Equal(TerrainColor.Blue, Brushes.GetSelectedBrushTerrainColor());
+		
+		// A fast stroke (48 units a frame) still paints one line, with no gap between the frames' points.
+		Vector3 from = new Vector3(-100f, groundA.y, 0f);
+		LevelScene.Drag(0, from, from + new Vector3(240f, 0f, 0f), 5);
+		string line = "";
+		for (float x = from.x; x <= from.x + 240f; x += LevelScene.PixelSize) line += LevelScene.ColorAt(new Vector3(x, from.y, 0f)) == TerrainColor.Blue ? "B" : ".";
+		Assert.True(!line.Contains("."), line);
 		LevelScene.NoExceptions();
 	}
 	
@@ -76,8 +85,19 @@ public class LevelJobTests {
 		
 		ChooseColour(KeyCode.Alpha2);
 		Assert.Equal(TerrainColor.Green, Brushes.GetSelectedBrushTerrainColor());
-		LevelScene.Drag(0, groundA, groundB, 10);
+		LevelScene.Drag(0, groundA, strokeEnd, 10);
 		Assert.Equal(TerrainColor.Green, LevelScene.ColorAt(groundB));
+		
+		// With the palette folded, the keys and the wheel choose at once.
+		Assert.True(GameFixture.Find<VD_HudPalette>().GetIsFolded());
+		GameFixture.Press(KeyCode.Alpha1);
+		Assert.True(LevelScene.WaitFor(() => Brushes.GetSelectedBrushTerrainColor() == TerrainColor.Blue, 120));
+		Input.SetAxis("Mouse ScrollWheel", 1f);
+		GameFixture.Frames(1);
+		Input.SetAxis("Mouse ScrollWheel", 0f);
+		Assert.True(LevelScene.WaitFor(() => Brushes.GetSelectedBrushTerrainColor() == TerrainColor.Green, 120));
+		GameFixture.Press(KeyCode.E);
+		Assert.True(LevelScene.WaitFor(() => Brushes.GetSelectedBrushTerrainColor() == TerrainColor.Black, 120));
 		LevelScene.NoExceptions();
 	}
 	
@@ -107,7 +127,7 @@ public class LevelJobTests {
 		
 		for (int row = 0; row < 4 && Brushes.remainingPainting > 0f; row++) {
 			Vector3 down = new Vector3(0f, -12f * row, 0f);
-			LevelScene.Drag(0, groundA + down, groundB + down, 20);
+			LevelScene.Drag(0, groundA + down, strokeEnd + down, 20);
 		}
 		Assert.Equal(0f, Brushes.remainingPainting);
 		GameFixture.Frames(30);
@@ -257,7 +277,7 @@ public class LevelJobTests {
 		GameFixture.Frames(2);
 		Assert.Equal(240f, camera.orthographicSize, 1);
 		// The mouse still paints where it points.
-		LevelScene.Drag(0, groundA, groundB, 20);
+		LevelScene.Drag(0, groundA, strokeEnd, 20);
 		Assert.Equal(TerrainColor.Blue, LevelScene.ColorAt(groundA));
 		Assert.Equal(TerrainColor.Blue, LevelScene.ColorAt(groundB));
 		Assert.Equal(TerrainColor.Black, LevelScene.ColorAt(groundB + new Vector3(60f, 0f, 0f)));

@@ -93,6 +93,8 @@ public static class LevelScene {
 		physics.blackMaxVelocityFactor = physics.blueMaxVelocityFactor = physics.brownMaxVelocityFactor = 1f;
 		physics.blackFrictionFactor = physics.brownFrictionFactor = physics.whiteFrictionFactor = 1000f;
 		physics.blueFrictionFactor = 100f;
+		// A stroke's brushes are spaced for a terrain texture of one pixel a world unit at its largest: the terrain's width.
+		physics.maxTerrainTextureSize = 800;
 		// The palette's place: its elements in the top left corner, a tenth of the HUD; the terrain painter under it covers
 		// the whole HUD, borders included, and takes the touches the palette does not, with both mouse buttons (the right
 		// one erases).

@@ -9,6 +9,6 @@ public enum PaletteState
 	HideColors,
 	HidePaletteUnfolded,
 	ShowPaletteFolded,
-	Folded,
-	Hide
+	Folded = Idle,
+	Hide = Idle
 }

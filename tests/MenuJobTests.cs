@@ -141,8 +141,8 @@ public class MenuJobTests {
 	[Fact]
 	public void J7_DeleteAProfileAfterConfirming() {
 		Boot(true);
-		SaveProfile(1, "Bea", 0);
 		SaveProfile(0, "Ana", 0);
+		SaveProfile(1, "Bea", 0);
 		Show(GameState.MainMenu, MainMenu, Profiles);
 		Click("SelectProfileButton");
 		
@@ -159,6 +159,16 @@ public class MenuJobTests {
 		Assert.Equal("Select profile", TextOf("SelectProfileTitle"));
 		Assert.True(File.Exists(SaveFile("profile0.xml")));
 		GameFixture.NoExceptions();
+		
+		// The deleted profile was the selected one: after a restart, Play asks a name for its empty slot.
+		Restart(GameState.MainMenu, MainMenu, Profiles);
+		Click("PlayGameButton");
+		Assert.Equal(GameState.KeyboardInputProfileNameFirstTime, State);
+		Type("Rita");
+		Press(KeyCode.Return);
+		GameFixture.Frames(120);
+		Assert.Equal("Ana", ProfileManager.GetProfileName(0));
+		Assert.Equal("Rita", ProfileManager.GetProfileName(1));
 	}
 	
 	[Fact]

@@ -19,6 +19,7 @@ public class VD_HudButtonPlayGame : VD_HudText {
 		base.ApplyHudElementEffects();
 		if(this.isElementPressUpAndFingerReleased()){
 			if(profileManager.SelectedProfileIsEmptyOrCorrupted()) {
+				menuManager.SetCurrentInputProfileSlot(profileManager.GetSelectedProfileNumber());
 				menuManager.SetGameState(GameState.KeyboardInputProfileNameFirstTime);
 			}
 			else if(profileManager.GetSelectedProfileLevel() == 0) {

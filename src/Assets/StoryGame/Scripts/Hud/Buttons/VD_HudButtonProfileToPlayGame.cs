@@ -18,6 +18,7 @@ public class VD_HudButtonProfileToPlayGame : VD_HudButton {
 		if(this.isElementPressUpAndFingerReleased()){
 			inputManager.SetInputKeyboardModeActive(false);
 			if(profileManager.AllProfilesAreEmptyOrCorrupted()) {
+				menuManager.SetCurrentInputProfileSlot(profileManager.GetSelectedProfileNumber());
 				menuManager.SetGameState(GameState.KeyboardInputProfileNameFirstTime);
 			}
 			else if(profileManager.GetSelectedProfileLevel() == 0) {

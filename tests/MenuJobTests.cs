@@ -298,6 +298,20 @@ public class MenuJobTests {
 		Click("HudPauseResumeGame");
 		Assert.Equal(GameState.Playing, State);
 		Assert.False(gameWorldManager.IsPaused());
+		
+		// The same settings from a minigame's pause go back to that pause.
+		MinigameScene.Play("Shyphonith", () => { MinigameScene.Shyphonith(); Settings(); PauseSettings(); });
+		Press(KeyCode.Escape);
+		Click("HudPauseMinigameSettingsMenu");
+		Assert.Equal(GameState.PauseMinigameSettingsMenu, State);
+		Assert.True(Shown("SettingsBack") && Shown("SettingsHudSlidingBarVoice"));
+		Drag("SettingsHudSlidingBarVoice", 0.65f, 0.65f);
+		Assert.Equal(0.75f, AudioManager.GetVoiceVolume(), 2);
+		Click("SettingsBack");
+		Assert.Equal(GameState.MinigamePause, State);
+		Assert.False(Shown("SettingsHudSlidingBarVoice"));
+		Assert.Contains("<voicevolume>0.7", File.ReadAllText(SaveFile("profile0.xml")));
+		GameFixture.NoExceptions();
 	}
 	
 	[Fact]

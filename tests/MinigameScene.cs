@@ -311,7 +311,7 @@ public static class MinigameScene {
 		VD_HudElement resume = HudText("HudPauseMinigameResumeGame", typeof(VD_HudButtonPauseResumeGame)).GetComponent<VD_HudElement>();
 		VD_HudMenuButton pauseReset = Button("HudPauseMinigameResetLevel", GameState.ConfirmPauseMinigameResetLevel);
 		VD_HudMenuButton pauseBack = Button("HudPauseMinigameBackToMainMenu", GameState.ConfirmPauseMinigameBackToMainMenu);
-		Button("HudPauseMinigameSettingsMenu", GameState.PauseMinigameSettingsMenu);
+		MenuScene.Button<VD_HudMenuButton>("HudPauseMinigameSettingsMenu", GameState.PauseMinigameSettingsMenu);
 		resume.mDownHudElement = pauseReset;
 		pauseReset.mUpHudElement = resume;
 		pauseReset.mDownHudElement = pauseBack;

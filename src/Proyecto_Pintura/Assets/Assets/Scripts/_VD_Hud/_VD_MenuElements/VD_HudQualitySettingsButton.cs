@@ -6,7 +6,12 @@ public class VD_HudQualitySettingsButton : VD_HudMenuButtonWithText
 	public override void OnAddedToHudManager ()
 	{
 		base.OnAddedToHudManager();
-		if(menuManager.IsMenuMode( menuManager.GetGameState() ) ) 
+		if(hudManager.HasHudElement("SettingsBack"))
+		{
+			mDownHudElement = hudManager.GetHudElement("SettingsBack");
+			mRightHudElement = hudManager.GetHudElement("SettingsBack");
+		}
+		else if(menuManager.IsMenuMode( menuManager.GetGameState() ) ) 
 		{
 			mDownHudElement = hudManager.GetHudElement("SettingsBackToMainMenu");
 			mRightHudElement = hudManager.GetHudElement("SettingsBackToMainMenu");

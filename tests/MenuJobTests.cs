@@ -421,6 +421,7 @@ public class MenuJobTests {
 		Assert.Equal("ArtGallery", Application.loadedLevelName);
 		Assert.Equal(GameState.ArtGallery, State);
 		Assert.True(Shown("Page0Image5"));
+		Assert.Equal("Locked", TextOf("Page0Image5"));
 		Assert.Equal("Page0Image1", Focus);
 		Assert.False(ProfileManager.UnviewedArtGalleryHappened(ExtrasUnviewedArtGalleryEvents.HasUnViewedPage0Image01));
 		Assert.Equal("Page0Image1Low", GameObject.Find("ImageLow").GetComponent<MeshFilter>().sharedMesh.name);

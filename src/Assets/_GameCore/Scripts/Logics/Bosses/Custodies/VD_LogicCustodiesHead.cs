@@ -4,9 +4,9 @@ using UnityEngine;
 [RequireComponent(typeof(VD_GraphicsSpriteWithMultipleAtlas))]
 public class VD_LogicCustodiesHead : VD_Logic {
 
-	private VD_LogicCustodissArmCustodiss custodiesArm1;
-	private VD_LogicCustodissArmCustodiss custodiesArm2;
-	private VD_LogicCustodissEyeCustodiss custodiesEye;
+	private VD_LogicCustodiesArm custodiesArm1;
+	private VD_LogicCustodiesArm custodiesArm2;
+	private VD_LogicCustodiesEye custodiesEye;
 	
 	private VD_LogicTrigger alertTrigger;
 	private VD_LogicTrigger awakeTrigger;
@@ -40,10 +40,10 @@ public class VD_LogicCustodiesHead : VD_Logic {
 
 	public override void Initialize() {
 		
-		custodiesArm1 = base.transform.FindChild("Arm Left").transform.FindChild("Arm Left Top").GetComponent<VD_LogicCustodissArmCustodiss>();
-		custodiesArm2 = base.transform.FindChild("Arm Right").transform.FindChild("Arm Right Top").GetComponent<VD_LogicCustodissArmCustodiss>();
+		custodiesArm1 = base.transform.FindChild("Arm Left").transform.FindChild("Arm Left Top").GetComponent<VD_LogicCustodiesArm>();
+		custodiesArm2 = base.transform.FindChild("Arm Right").transform.FindChild("Arm Right Top").GetComponent<VD_LogicCustodiesArm>();
 		
-		custodiesEye = base.transform.FindChild("Eye").GetComponent<VD_LogicCustodissEyeCustodiss>();
+		custodiesEye = base.transform.FindChild("Eye").GetComponent<VD_LogicCustodiesEye>();
 		
 		
 		alertTrigger = base.transform.FindChild("AlertTrigger").GetComponent<VD_LogicTrigger>();

@@ -2,7 +2,7 @@ using UnityEngine;
 
 [RequireComponent(typeof(VD_PhysicsTrigger))]
 [RequireComponent(typeof(VD_GraphicsSpriteWithMultipleAtlas))]
-public class VD_LogicCustodissArmCustodiss : VD_Logic {
+public class VD_LogicCustodiesArm : VD_Logic {
 
 	private VD_GraphicsSpriteWithMultipleAtlas sprite;
 
@@ -66,10 +66,6 @@ public class VD_LogicCustodissArmCustodiss : VD_Logic {
 
 	public void SetAlert(bool alert) {
 		isAlert = alert;
-	}
-
-	public void Attack() {
-		isAttacking = true;
 	}
 	
 	public void SetStunt(bool stunt) {

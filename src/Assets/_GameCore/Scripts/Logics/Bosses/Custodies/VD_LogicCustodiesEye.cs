@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class VD_LogicCustodissEyeCustodiss : VD_Logic {
+public class VD_LogicCustodiesEye : VD_Logic {
 
 	public float elipseX = 40f;
 	public float elipseY = 20f;
@@ -19,9 +19,7 @@ public class VD_LogicCustodissEyeCustodiss : VD_Logic {
 		base.Initialize();
 		center = transform.position;
 		maxEyeMovementDistanceY = maxEyeMovementDistanceX * (elipseY / elipseX);
-		// The minigame has no Born to look at: there the eye stays at its centre
-		if (gameWorldManager.GetBorn() != null)
-			targetTransform = gameWorldManager.GetBorn().GetBornPhysics().transform;
+		targetTransform = gameWorldManager.GetBorn().GetBornPhysics().transform;
 		
 		transform.position = new Vector3(transform.position.x, transform.position.y, zPosition);
 	}
@@ -70,8 +68,6 @@ public class VD_LogicCustodissEyeCustodiss : VD_Logic {
 	}
 	
 	private void UpdateFollow() {
-		if (targetTransform == null)
-			return;
 		Vector3 distance = targetTransform.position - center;
 		float angle = Mathf.Atan2(distance.x, distance.y);
 		float norm_x = Mathf.Min(1f, Mathf.Abs(distance.x) / maxEyeMovementDistanceX);

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A Born of the Custodiss minigame. The object manager walks its physics from side to side and makes it jump
+/// A Born of the Custodiss minigame (or, isFriend, a friend to spare). The object manager walks its physics from side to side and makes it jump
 /// when the Custodiss hits the floor; this logic animates it.
 /// </summary>
 public class VD_LogicBornCustodiss : VD_LogicWithGraphicsDisplacementController
@@ -10,6 +10,7 @@ public class VD_LogicBornCustodiss : VD_LogicWithGraphicsDisplacementController
 	private VD_GraphicsSpriteWithMultipleAtlas sprite;
 	private bool hasToJump;
 	private bool isLookingRight;
+	public bool isFriend;	// the friend prefab's: smashing it ends the game
 	
 	public override void Initialize()
 	{
@@ -44,7 +45,7 @@ public class VD_LogicBornCustodiss : VD_LogicWithGraphicsDisplacementController
 		hasToJump = true;
 	}
 	
-	// Smashed by the Custodiss: gone from the round (the object manager shows it again), which counts it once
+	// Smashed by the Custodiss: gone from the round (the object manager shows it again), which counts it once, or ends the game if a friend
 	public override void KillIt(Dying wayToDie)
 	{
 		base.KillIt(wayToDie);
@@ -52,7 +53,15 @@ public class VD_LogicBornCustodiss : VD_LogicWithGraphicsDisplacementController
 		if(shown.enabled)
 		{
 			shown.enabled = false;
-			(FindObjectOfType(typeof(VD_MiniGameCustodissLogic)) as VD_MiniGameCustodissLogic).SetKillTarget();
+			VD_MiniGameCustodissLogic game = FindObjectOfType(typeof(VD_MiniGameCustodissLogic)) as VD_MiniGameCustodissLogic;
+			if(isFriend)
+			{
+				game.SetKillFriend();
+			}
+			else
+			{
+				game.SetKillTarget();
+			}
 		}
 	}
 	

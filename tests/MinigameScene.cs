@@ -550,13 +550,13 @@ public static class MinigameScene {
 	}
 	
 	// A creature walking on the floor that the Custodiss smashes: a Born (the target) or a friend.
-	static GameObject Walker(string name, bool born) {
+	static GameObject Walker(string name, bool friend) {
 		VD_PhysicsCharacter body = Body<VD_PhysicsCharacter>(name, null, 30f, 40f);
 		body.maxVelocityDefault = new Vector3(30f, 900f, 0f);
 		body.moveAcceleration = 2000f;
 		body.jumpSpeed = 400f;
 		body.canActivateTriggers = true;
-		if (born) body.gameObject.AddComponent<VD_LogicBornCustodiss>();
+		body.gameObject.AddComponent<VD_LogicBornCustodiss>().isFriend = friend;
 		Atlas(body.gameObject, 2, "Idle", "Walk", "JumpRising", "Fall", "Land");
 		return Prefab(body.gameObject);
 	}
@@ -585,8 +585,8 @@ public static class MinigameScene {
 		Arm(head.transform, "Right", 120f);
 		
 		VD_MiniGameCustodissObjectManager objects = Make("CustodissObjects", null, typeof(VD_MiniGameCustodissObjectManager)).GetComponent<VD_MiniGameCustodissObjectManager>();
-		objects.mTargetObjective = Walker("BornCustodiss", true);
-		objects.mFriendObjetive = Walker("CrawlaggarCustodiss", false);
+		objects.mTargetObjective = Walker("BornCustodiss", false);
+		objects.mFriendObjetive = Walker("CrawlaggarCustodiss", true);
 		
 		foreach (string name in new string[] { "SteelBlindUp", "SteelBlindDown", "RecountQuad" }) Mesh(name);
 		foreach (string name in new string[] { "TimeRoundLogo", "KillsLogo", "TimeCounterLogo", "AccuracyLogo", "TotalCounterLogo" }) {

@@ -121,32 +121,65 @@ public class MinigameTests {
 		MinigameScene.RetryPauseAndBack("Klimeth", points, "oro");
 	}
 	
-	[Fact]
-	public void J31e_CustodissSmashABornScoreTheRoundRetryPauseAndBack() {
-		MinigameScene.Play("Custodiss", MinigameScene.Custodiss);
-		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Stage == "PLAY"));
-		Assert.True(MinigameScene.Shown("RoundCounter") && MinigameScene.Shown("RoundsCounter"));
-		
-		// Round 1, one Born: when it walks under an arm (their attacks reach x = -120 or 120), that arm smashes it.
-		VD_LogicBornCustodiss born = null;
-		Assert.True(MinigameScene.WaitFor(() => (born = All<VD_LogicBornCustodiss>().SingleOrDefault(b => b.renderer.enabled)) != null));
-		Assert.True(MinigameScene.WaitFor(() => born.transform.position.y < MinigameScene.FloorTop + 25f && Mathf.Abs(Mathf.Abs(born.transform.position.x) - 120f) < 20f));
-		GameFixture.Press(born.transform.position.x < 0f ? KeyCode.A : KeyCode.D);
-		Assert.True(MinigameScene.WaitFor(() => !born.renderer.enabled, 120));
-		
-		// The round is over: its recount, then Return for the next round adds the round's points.
+	// A creature of the round, a friend or a Born, on the floor under an arm (their attacks reach x = -120 or 120).
+	static VD_LogicBornCustodiss UnderAnArm(bool friend) {
+		VD_LogicBornCustodiss under = null;
+		Assert.True(MinigameScene.WaitFor(() => (under = All<VD_LogicBornCustodiss>().FirstOrDefault(b => b.isFriend == friend && b.renderer.enabled
+			&& b.transform.position.y < MinigameScene.FloorTop + 25f && Mathf.Abs(Mathf.Abs(b.transform.position.x) - 120f) < 20f)) != null));
+		return under;
+	}
+	
+	// A (left) or D (right): that arm strikes and smashes the creature under it.
+	static void Smash(VD_LogicBornCustodiss under) {
+		GameFixture.Press(under.transform.position.x < 0f ? KeyCode.A : KeyCode.D);
+		Assert.True(MinigameScene.WaitFor(() => !under.renderer.enabled, 120));
+	}
+	
+	// Round 1 of a Custodiss game, to its end: the Born smashed, the recount, then Return adds the round's points (returned)
+	// and starts round 2, two Borns and a friend; smashing the friend ends the game.
+	static int SmashTheBornThenTheFriend() {
+		Smash(UnderAnArm(false));
 		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Shown("ButtonNextRound")));
 		Assert.True(MinigameScene.Shown("KillsCounter") && MinigameScene.Shown("AccuracyCounter") && MinigameScene.Shown("TotalCounter"));
 		int round = GameFixture.Find<VD_MiniGameCustodissLogic>().GetPointsInRound();
-		Assert.True(round > 300, round.ToString());
 		Assert.Equal(0, MinigameScene.Points);
 		GameFixture.Press(KeyCode.Return);
 		Assert.Equal(round, MinigameScene.Points);
 		Assert.False(MinigameScene.Shown("ButtonNextRound"));
 		Assert.Equal(2, GameFixture.Find<VD_MiniGameCustodissLogic>().GetRoundCount());
+		Smash(UnderAnArm(true));
+		return round;
+	}
+	
+	[Fact]
+	public void J31e_CustodissSmashBornsNotFriendsFinishRecordRetryPauseAndBack() {
+		MinigameScene.Play("Custodiss", MinigameScene.Custodiss);
+		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Stage == "PLAY"));
+		Assert.True(MinigameScene.Shown("RoundCounter") && MinigameScene.Shown("RoundsCounter"));
 		
-		// No finish: a Custodiss game ends only by SetKillFriend, which nothing in the game calls; so no record is saved.
-		MinigameScene.RetryPauseAndBack("Custodiss", 0, "A");
+		// Round 1, one Born: under an arm, with no key pressed, it is not smashed.
+		VD_LogicBornCustodiss born = UnderAnArm(false);
+		GameFixture.Frames(60);
+		Assert.True(born.renderer.enabled);
+		Assert.Equal(0, GameFixture.Find<VD_MiniGameCustodissLogic>().GetKillsInRound());
+		
+		// One strike, one Born: 100 for the Born, 100 for the round, 100 for the accuracy and 300 / the seconds left.
+		int record = SmashTheBornThenTheFriend();
+		Assert.True(record > 300, record.ToString());
+		MinigameScene.Finished("Custodiss", record, "oro");
+		
+		// A worse game (a strike of the other arm, at nothing, halves the accuracy) leaves the record and its trophy.
+		MinigameScene.Retry();
+		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Stage == "PLAY" && (born = All<VD_LogicBornCustodiss>().SingleOrDefault(b => b.renderer.enabled)) != null));
+		GameFixture.Press(born.transform.position.x < 0f ? KeyCode.D : KeyCode.A);
+		int worse = SmashTheBornThenTheFriend();
+		Assert.True(worse < record, worse + " " + record);
+		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Menu.GetGameState() == GameState.MinigameFinish));
+		Assert.Equal(worse, MinigameScene.Points);
+		Assert.Equal(record, MinigameScene.Profiles.GetMinigamePoints("Custodiss"));
+		Assert.Equal("oro", MinigameScene.Profiles.GetMinigameTrophy("Custodiss"));
+		Assert.Equal(record.ToString(), MinigameScene.Saved("custodiss"));
+		MinigameScene.RetryPauseAndBack("Custodiss", record, "oro");
 	}
 	
 	/* RULES */

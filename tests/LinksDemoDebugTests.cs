@@ -163,13 +163,12 @@ public class LinksDemoDebugTests {
 	}
 	
 	[Fact]
-	public void J38_ExpiredDateQuitsTheGameAndStopsItsUpdates() {
-		ExtrasScene.OpenMenu(w => Expires(w, DateTime.Now.AddDays(-1)), GameState.MainMenu, null, MenuScene.MainMenu);
-		Assert.True(EngineHost.QuitRequested);
+	public void J38_ExpiredDateQuitsTheGameAsItStarts() {
+		ExtrasScene.Boot(w => Expires(w, DateTime.Now.AddDays(-1)));
 		
-		// The game world manager reads the input: Esc on the main menu would quit by the menu.
-		GameFixture.Press(KeyCode.Escape);
-		Assert.Equal(GameState.MainMenu, MenuScene.State);
+		GameFixture.NoExceptions();
+		Assert.True(EngineHost.QuitRequested);
+		Assert.NotEqual(World.startingLevel, Application.loadedLevelName);
 	}
 	
 	[Fact]

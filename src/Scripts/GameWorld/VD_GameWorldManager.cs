@@ -2050,8 +2050,10 @@ public class VD_GameWorldManager:VD_Manager
     private void Update()
     {
         float dt = Time.deltaTime;
+        if (profileManager == null)
+            return;
 
-        if (hasMaxDate && canStartUpdating && DateTime.Now > maxDate)
+        if (hasMaxDate && DateTime.Now > maxDate)
         {
             Application.Quit();
             canStartUpdating = false;

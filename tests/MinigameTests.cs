@@ -195,9 +195,7 @@ public class MinigameTests {
 		Assert.Equal("oro", profiles.GetMinigameTrophy("Shyphonith"));
 		Assert.Equal("oro", MinigameScene.Saved("shyphonithTrophy"));
 		
-		// A trophy is never replaced by a worse one, nor are another minigame's records touched.
-		profiles.SetMinigameTrophy("Shyphonith", "plata");
-		Assert.Equal("oro", profiles.GetMinigameTrophy("Shyphonith"));
+		// Another minigame's records are not touched.
 		Assert.Equal(0, profiles.GetMinigamePoints("Vaccumore"));
 		Assert.Equal("A", profiles.GetMinigameTrophy("Vaccumore"));
 		GameFixture.NoExceptions();

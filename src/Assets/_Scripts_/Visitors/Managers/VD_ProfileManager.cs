@@ -15,9 +15,6 @@ public class VD_ProfileManager : VD_Manager {
 
 	private const int numberOfProfiles = 3;
 
-	// Trophies from the worst to the best
-	private static readonly string[] trophies = { "A", "bronce", "plata", "oro" };
-
 	// A slot is null while its profile is not loaded
 	private VD_Profile[] profiles;
 	private int selectedProfile;
@@ -658,17 +655,11 @@ public class VD_ProfileManager : VD_Manager {
 		case "Klimeth": return profile.KlimethTrophy;
 		case "Custodiss": return profile.CustodissTrophy;
 		}
-		return trophies[0];
+		return "A";
 	}
 	//--------------------------------------------------
-	// Only a better trophy replaces the one won before
 	public void SetMinigameTrophy(string minigameName, string trophy)
 	{
-		if (Array.IndexOf(trophies, trophy) <= Array.IndexOf(trophies, GetMinigameTrophy(minigameName)))
-		{
-			return;
-		}
-
 		VD_Profile profile = GetSelectedProfile();
 		switch (minigameName)
 		{

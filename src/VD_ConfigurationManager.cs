@@ -94,9 +94,7 @@ public class VD_ConfigurationManager {
 	public void UpdateResolution() {
 		mAspectRatio= (Screen.height+0f)/(Screen.width+0f);
 		
-		// The managers may not exist yet when the instance is created: look them up on use.
-		if (gameCamera== null) gameCamera= Object.FindObjectOfType(typeof(VD_GameCamera)) as VD_GameCamera;
-		if (screenManager== null) screenManager= Object.FindObjectOfType(typeof(VD_ScreenManager)) as VD_ScreenManager;
+		// The input and HUD managers may not exist yet when the instance is created: look them up on use.
 		if (inputManager== null) inputManager= Object.FindObjectOfType(typeof(VD_InputManager)) as VD_InputManager;
 		if (hudManager== null) hudManager= Object.FindObjectOfType(typeof(VD_HudManager)) as VD_HudManager;
 		

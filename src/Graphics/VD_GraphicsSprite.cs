@@ -22,7 +22,6 @@ public class VD_GraphicsSprite : VD_GraphicsComponent
 	public override void Initialize()
 	{
 		base.Initialize();
-		sprite = GetComponent<PackedSprite>();
 		defaultWidth = sprite.width;
 		defaultHeight = sprite.height;
 	}

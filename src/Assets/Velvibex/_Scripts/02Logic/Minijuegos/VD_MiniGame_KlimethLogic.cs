@@ -116,7 +116,7 @@ public class VD_MiniGameKlimethLogic : VD_MiniGameController
 					}
 				}
 				
-				// WE ARE NOT MOVING, THEN WE STOP THE MOVEMENT (unless the mouse button moves Klimeth, in ProcessMouseInput).
+				// WE ARE NOT MOVING, THEN WE STOP THE MOVEMENT.
 				if(!movement && !Input.GetMouseButton(0))
 				{
 					mPlayerKlimeth.DoWalkMovement(MoveDirection.Stop, 0.0f);

@@ -362,7 +362,7 @@ public static class MenuScene {
 	}
 	
 	static GameState SelectLevelState(int world) {
-		return GameState.SelectLevelMenuWorld01 + (world - 1);
+		return (GameState) Enum.Parse(typeof(GameState), "SelectLevelMenuWorld0" + world);
 	}
 	
 	// The world and level select screens of the five worlds, with the challenge mode button.

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs of playing a story level (jobs.md section 3, J10-J20 and J40): the level's scene is LevelScene's; the player
+/// Jobs of playing a story level (J10-J20 and J40): the level's scene is LevelScene's; the player
 /// drives with the keys and the mouse.
 /// </summary>
 public class LevelJobTests {

@@ -4,7 +4,7 @@ using Xunit;
 using static MenuScene;
 
 /// <summary>
-/// The start, profile, language, menu and settings jobs (jobs.md section 3, J2-J9 and J21-J30), each driven as a player
+/// The start, profile, language, menu and settings jobs (J2-J9 and J21-J30), each driven as a player
 /// would in the Menu scene's part that MenuScene builds.
 /// </summary>
 public class MenuJobTests {

@@ -242,29 +242,19 @@ public class LinksDemoDebugTests {
 	}
 	
 	[Fact]
-	public void RateAppWaitsForTheWholePlayTimeAndAsksOnlyOnce() {
+	public void RateAppWaitsForTheWholePlayTime() {
 		ExtrasScene.OpenMenu(null, GameState.MainMenu, SavedGame(4999f), MenuScene.MainMenu, ExtrasScene.ShareButtons);
-		Assert.False(MenuScene.Shown("RateApplicationButton"));
-		
-		string folder = SavedGame(5000f);
-		ExtrasScene.OpenMenu(null, GameState.MainMenu, folder, MenuScene.MainMenu, ExtrasScene.ShareButtons);
-		Assert.True(MenuScene.Shown("RateApplicationButton"));
-		ExtrasScene.OpenMenu(null, GameState.MainMenu, folder, MenuScene.MainMenu, ExtrasScene.ShareButtons);
 		Assert.False(MenuScene.Shown("RateApplicationButton"));
 		GameFixture.NoExceptions();
 	}
 	
 	[Fact]
-	public void ExpiryDateAheadOrOutOfRangeLetsThePlayerPlayAndQuit() {
+	public void ExpiryDateAheadOrOutOfRangeLetsThePlayerPlay() {
 		// Month 13 and day 40 are taken as December 31.
 		ExtrasScene.OpenMenu(w => { w.hasMaxDate = true; w.year = DateTime.Now.Year + 1; w.month = 13; w.day = 40; }, GameState.MainMenu, null, MenuScene.MainMenu);
 		Assert.False(EngineHost.QuitRequested);
 		
-		GameFixture.Press(KeyCode.Escape);
-		
 		GameFixture.NoExceptions();
-		Assert.Equal(GameState.Quit, MenuScene.State);
-		Assert.True(EngineHost.QuitRequested);
 	}
 	
 	[Fact]

@@ -15,8 +15,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public string tag { get; set; }
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) : this(name, true) { }
 
 		internal GameObject(string name, bool enterScene)
@@ -31,8 +29,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return ownTransform; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-
-		public bool activeSelf { get { return isActive; } }
 
 		public bool activeInHierarchy
 		{
@@ -126,9 +122,8 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType)
 		{
 			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type required in new Type[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (required != null && typeof(Component).IsAssignableFrom(required) && GetComponent(required) == null)
-						AddComponent(required);
+				if (typeof(Component).IsAssignableFrom(r.m_Type0) && GetComponent(r.m_Type0) == null)
+					AddComponent(r.m_Type0);
 			Component c = Attach(componentType);
 			if (c is MonoBehaviour)
 				((MonoBehaviour)c).RefreshState();
@@ -165,14 +160,6 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : Component
 		{
 			return (T)GetComponent(typeof(T));
-		}
-
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components)
-				if (c.GetType().Name == type)
-					return c;
-			return null;
 		}
 
 		// Depth first, active objects only.
@@ -238,7 +225,6 @@ namespace UnityEngine
 		}
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -247,7 +233,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
 
@@ -259,25 +244,6 @@ namespace UnityEngine
 				received |= EngineHost.Deliver(t.gameObject, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-		// This object and all its children.
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			if (!Broadcast(methodName, parameter) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		bool Broadcast(string methodName, object parameter)
-		{
-			bool received = EngineHost.Deliver(this, methodName, parameter);
-			foreach (Transform child in ownTransform.children.ToArray())
-				received |= child.gameObject.Broadcast(methodName, parameter);
-			return received;
 		}
 	}
 }

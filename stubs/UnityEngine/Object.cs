@@ -178,8 +178,10 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target is Component ? ((Component)target).gameObject : target as GameObject;
+			while (go != null && go.transform.parent != null)
+				go = go.transform.parent.gameObject;
 			if (go != null)
-				go.transform.root.gameObject.keepOnLoad = true;
+				go.keepOnLoad = true;
 		}
 
 		public static Object FindObjectOfType(Type type)

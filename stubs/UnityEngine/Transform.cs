@@ -43,26 +43,9 @@ namespace UnityEngine
 			set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return m_LocalRotation.eulerAngles; }
-			set { m_LocalRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
-		}
-
-		public Transform root
-		{
-			get { return m_Parent == null ? this : m_Parent.root; }
 		}
 
 		// Setting the parent keeps the world position, rotation and scale.
@@ -118,22 +101,9 @@ namespace UnityEngine
 			return new Vector3(Divide(p.x, m_LocalScale.x), Divide(p.y, m_LocalScale.y), Divide(p.z, m_LocalScale.z));
 		}
 
-		// In local space, as Unity's default Space.Self.
-		public void Translate(Vector3 translation)
-		{
-			position = position + rotation * translation;
-		}
-
 		public void Rotate(Vector3 eulerAngles)
 		{
 			m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulerAngles);
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 
 		// Unity 4's old form: about a world axis through the object's own position, angle in radians.
@@ -157,11 +127,6 @@ namespace UnityEngine
 		}
 
 		// A path of child names separated by '/'; inactive children are found too.
-		public Transform Find(string name)
-		{
-			return Find(name, false);
-		}
-
 		public Transform FindChild(string name)
 		{
 			return Find(name, false);
@@ -190,12 +155,6 @@ namespace UnityEngine
 				t = next;
 			}
 			return t;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in children.ToArray())
-				child.parent = null;
 		}
 
 		public IEnumerator GetEnumerator()

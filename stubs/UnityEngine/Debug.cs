@@ -1,6 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.Debug (messages go to EngineHost.Log, and to the error stream if EngineHost.Echo). Draws nothing; plays nothing.
-using System;
-
+// Stand-in for the Unity engine: UnityEngine.Debug (messages go to EngineHost.Log). Draws nothing; plays nothing.
 namespace UnityEngine
 {
 	public sealed class Debug
@@ -23,8 +21,6 @@ namespace UnityEngine
 		internal static void Write(string line)
 		{
 			EngineHost.Log.Add(line);
-			if (EngineHost.Echo)
-				Console.Error.WriteLine(line);
 		}
 	}
 }

@@ -15,26 +15,18 @@ namespace UnityEngine
 		public static List<string> OpenedUrls = new List<string>();
 		public static List<string> Log = new List<string>();
 		public static List<Exception> Exceptions = new List<Exception>();
-		public static bool Echo;
 
-		static string resourcesPath;
-
-		// Default: the folder "Resources" beside the game assembly.
+		// The folder "Resources" beside the game assembly.
 		public static string ResourcesPath
 		{
 			get
 			{
-				if (resourcesPath == null)
-				{
-					string folder = AppContext.BaseDirectory;
-					foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-						if (a.GetName().Name == "Assembly-CSharp" && !string.IsNullOrEmpty(a.Location))
-							folder = Path.GetDirectoryName(a.Location);
-					return Path.Combine(folder, "Resources");
-				}
-				return resourcesPath;
+				string folder = AppContext.BaseDirectory;
+				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+					if (a.GetName().Name == "Assembly-CSharp" && !string.IsNullOrEmpty(a.Location))
+						folder = Path.GetDirectoryName(a.Location);
+				return Path.Combine(folder, "Resources");
 			}
-			set { resourcesPath = value; }
 		}
 
 		internal static List<GameObject> objects = new List<GameObject>();
@@ -48,12 +40,6 @@ namespace UnityEngine
 		static Dictionary<(Type, string), MethodInfo[]> methods = new Dictionary<(Type, string), MethodInfo[]>();
 		internal static bool inFrame;
 		static bool quitSent;
-
-		// The live objects of the scene, in creation order.
-		public static IEnumerable<GameObject> AllObjects
-		{
-			get { return objects.ToArray(); }
-		}
 
 		public static void RunFrame()
 		{

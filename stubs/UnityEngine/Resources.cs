@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.Resources and TextAsset (prefabs registered by the host; text files from EngineHost.ResourcesPath). Draws nothing; plays nothing.
+// Stand-in for the Unity engine: UnityEngine.Resources and TextAsset (prefabs registered by the host; XML files from EngineHost.ResourcesPath). Draws nothing; plays nothing.
 using System.IO;
 
 namespace UnityEngine
@@ -12,24 +12,19 @@ namespace UnityEngine
 
 	public sealed class Resources
 	{
-		// A prefab the host registered under that name, else the text file <name>.xml or <name>.txt, else null.
+		// A prefab the host registered under that name, else the text file <name>.xml, else null.
 		public static Object Load(string path)
 		{
 			Object prefab;
 			if (EngineHost.resources.TryGetValue(path, out prefab))
 				return prefab;
-			foreach (string extension in new string[] { ".xml", ".txt" })
-			{
-				string file = Path.Combine(EngineHost.ResourcesPath, path + extension);
-				if (File.Exists(file))
-				{
-					TextAsset asset = new TextAsset();
-					asset.name = Path.GetFileName(path);
-					asset.content = File.ReadAllText(file);
-					return asset;
-				}
-			}
-			return null;
+			string file = Path.Combine(EngineHost.ResourcesPath, path + ".xml");
+			if (!File.Exists(file))
+				return null;
+			TextAsset asset = new TextAsset();
+			asset.name = Path.GetFileName(path);
+			asset.content = File.ReadAllText(file);
+			return asset;
 		}
 
 		public static void UnloadAsset(Object assetToUnload)

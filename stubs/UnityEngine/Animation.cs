@@ -5,7 +5,6 @@ namespace UnityEngine
 {
 	public sealed class AnimationState
 	{
-		public string name { get; set; }
 		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 	}
@@ -24,7 +23,6 @@ namespace UnityEngine
 				if (!mStates.TryGetValue(name, out state))
 				{
 					state = new AnimationState();
-					state.name = name;
 					mStates[name] = state;
 				}
 				return state;

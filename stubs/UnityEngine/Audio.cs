@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		// No time passes: time stays where it was set; Stop puts it back to 0.
 		public float time { get; set; }

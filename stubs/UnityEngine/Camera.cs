@@ -11,7 +11,7 @@ namespace UnityEngine
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public int cullingMask { get; set; } = -1;
-		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+		public Rect rect { get; } = new Rect(0f, 0f, 1f, 1f);
 
 		[Obsolete("use nearClipPlane")]
 		public float near { get; set; } = 0.3f;

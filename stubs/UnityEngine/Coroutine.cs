@@ -21,8 +21,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool done;
-
-		public bool isDone { get { return done; } }
 	}
 
 	// yield null: the next frame. WaitForSeconds: when Time.time reaches the end. A nested IEnumerator or

@@ -14,27 +14,19 @@ namespace UnityEngine
 		// The Renderer that made this material as its own copy (see Renderer.material).
 		internal Renderer owner;
 
-		public Material()
-		{
-		}
-
 		public Material(Shader shader)
 		{
-			this.shader = shader;
 		}
 
 		public Material(Material source)
 		{
 			name = source.name;
-			shader = source.shader;
 			mColors = new Dictionary<string, Color>(source.mColors);
 			mFloats = new Dictionary<string, float>(source.mFloats);
 			mTextures = new Dictionary<string, Texture>(source.mTextures);
 			mOffsets = new Dictionary<string, Vector2>(source.mOffsets);
 			mScales = new Dictionary<string, Vector2>(source.mScales);
 		}
-
-		public Shader shader { get; set; }
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture

@@ -6,8 +6,6 @@ namespace UnityEngine
 		Vector3[] mVertices = new Vector3[0];
 		Vector2[] mUv = new Vector2[0];
 		int[] mTriangles = new int[0];
-		Color[] mColors = new Color[0];
-		Vector3[] mNormals = new Vector3[0];
 
 		// The MeshFilter that made this mesh as its own copy (see MeshFilter.mesh).
 		internal MeshFilter owner;
@@ -18,8 +16,6 @@ namespace UnityEngine
 
 		public Vector3[] vertices { get { return (Vector3[])mVertices.Clone(); } set { mVertices = (Vector3[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])mUv.Clone(); } set { mUv = (Vector2[])value.Clone(); } }
-		public Color[] colors { get { return (Color[])mColors.Clone(); } set { mColors = (Color[])value.Clone(); } }
-		public Vector3[] normals { get { return (Vector3[])mNormals.Clone(); } set { mNormals = (Vector3[])value.Clone(); } }
 
 		// Assigning triangles recalculates the bounds, as in Unity.
 		public int[] triangles
@@ -39,8 +35,6 @@ namespace UnityEngine
 			mVertices = new Vector3[0];
 			mUv = new Vector2[0];
 			mTriangles = new int[0];
-			mColors = new Color[0];
-			mNormals = new Vector3[0];
 			bounds = new Bounds();
 		}
 
@@ -68,8 +62,6 @@ namespace UnityEngine
 			m.mVertices = mVertices;
 			m.mUv = mUv;
 			m.mTriangles = mTriangles;
-			m.mColors = mColors;
-			m.mNormals = mNormals;
 			m.bounds = bounds;
 			return m;
 		}

@@ -24,7 +24,7 @@ namespace UnityEngine
 		public string text { get; set; } = "";
 		public Font font { get; set; }
 		public float characterSize { get; set; } = 1f;
-		public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
+		public TextAnchor anchor { get; } = TextAnchor.UpperLeft;
 
 		// Box of the text around the anchor: each line characterSize high, each character half as wide.
 		internal Bounds LocalBounds()

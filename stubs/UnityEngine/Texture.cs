@@ -27,28 +27,6 @@ namespace UnityEngine
 		public override int width { get { return mWidth; } }
 		public override int height { get { return mHeight; } }
 
-		// Coordinates outside the texture wrap around (repeat mode).
-		public Color GetPixel(int x, int y)
-		{
-			return mPixels[Wrap(y, mHeight) * mWidth + Wrap(x, mWidth)];
-		}
-
-		public void SetPixel(int x, int y, Color color)
-		{
-			mPixels[Wrap(y, mHeight) * mWidth + Wrap(x, mWidth)] = color;
-		}
-
-		static int Wrap(int v, int size)
-		{
-			v %= size;
-			return v < 0 ? v + size : v;
-		}
-
-		public Color[] GetPixels()
-		{
-			return (Color[])mPixels.Clone();
-		}
-
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
 		{
 			Color[] block = new Color[blockWidth * blockHeight];

@@ -69,6 +69,17 @@ public class LinksDemoDebugTests {
 		WaitUntilPlaying(level);
 	}
 	
+	// Clicks the debug pause's button whose top is at that share of the screen's height, halfway across (GUI y runs down
+	// from the top, the mouse's y up from the bottom).
+	static void ClickPauseButton(float top) {
+		VD_ConfigurationManager screen = VD_ConfigurationManager.GetInstance();
+		Input.SetMousePosition(new Vector3(screen.GetScreenWithoutBordersWidth() * 0.5f, Screen.height - screen.GetScreenWithoutBordersHeight() * (top + 0.1f), 0f));
+		Input.SetMouseButton(0, true);
+		EngineHost.RunFrame();
+		Input.SetMouseButton(0, false);
+		EngineHost.RunFrame();
+	}
+	
 	static void Expires(VD_GameWorldManager world, DateTime date) {
 		world.hasMaxDate = true;
 		world.year = date.Year;
@@ -275,6 +286,29 @@ public class LinksDemoDebugTests {
 		Assert.Equal(GameState.Playing, MenuScene.State);
 		Assert.Equal(LevelScene.Name, Application.loadedLevelName);
 		Assert.False(World.IsGodModeActivated());
+	}
+	
+	[Fact]
+	public void DebugPauseButtonsQuitResetAndResumeByMouse() {
+		LevelScene.Level level = new LevelScene.Level();
+		level.extra = () => GameBoot.Make("PauseOnlyGUI", null, typeof(VD_PauseOnlyGUI));
+		ExtrasScene.PlayLevel(null, level);
+		MenuScene.Register(GameState.MainMenu, MenuScene.MainMenu);
+		
+		// Quit, then Reset, which fades out to the menu.
+		ClickPauseButton(0.15f);
+		Assert.True(EngineHost.QuitRequested);
+		ClickPauseButton(0.75f);
+		Assert.True(ExtrasScene.WaitFor(() => Application.loadedLevelName == "Menu"));
+		GameFixture.NoExceptions();
+		
+		// Resume closes the pause: its buttons answer no more.
+		ExtrasScene.PlayLevel(null, level);
+		ClickPauseButton(0.45f);
+		ClickPauseButton(0.15f);
+		GameFixture.NoExceptions();
+		Assert.False(GameFixture.Find<VD_PauseOnlyGUI>().enabled);
+		Assert.False(EngineHost.QuitRequested);
 	}
 	
 	[Fact]

@@ -3,10 +3,11 @@ namespace UnityEngine
 {
 	public class GUI
 	{
-		// Nothing is drawn, so nothing is ever clicked.
+		// Clicked in the frame the left mouse button is released inside the rect (GUI y runs down from the top of the screen).
 		public static bool Button(Rect position, Texture image)
 		{
-			return false;
+			float x = Input.mousePosition.x, y = Screen.height - Input.mousePosition.y;
+			return Input.GetMouseButtonUp(0) && x >= position.x && x < position.x + position.width && y >= position.y && y < position.y + position.height;
 		}
 
 		public static void DrawTexture(Rect position, Texture image)

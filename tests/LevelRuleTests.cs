@@ -2,8 +2,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules that playing a level rests on: terrain collision, what paint does to the Born, paint limits, colour gating
-/// and dying. The level is LevelScene's; its terrain texture is made here.
+/// The rules that playing a level rests on: terrain collision, what paint does to the Born, paint limits, colour gating,
+/// dying and doors. The level is LevelScene's; its terrain texture is made here.
 /// </summary>
 public class LevelRuleTests {
 	
@@ -198,6 +198,24 @@ public class LevelRuleTests {
 		Assert.Equal(Brushes.maxPainting, Brushes.remainingPainting);
 		GameFixture.Frames(60);
 		Assert.NotEqual(LogicState.Die, LevelScene.Born.GetCurrentState());
+		LevelScene.NoExceptions();
+	}
+	
+	[Fact]
+	public void Doors_ATriggerOpensItsDoorOnceItsAnimationHasPlayed() {
+		LevelScene.Level level = new LevelScene.Level();
+		level.extra = () => LevelScene.Door(-200f, 100f);
+		LevelScene.Play(level);
+		Collider door = GameObject.Find("Door").GetComponent<Collider>();
+		VD_LogicTrigger trigger = GameObject.Find("DoorTrigger").GetComponent<VD_LogicTrigger>();
+		
+		// Walking into the trigger plays the door's animation: the door stays solid while it plays, then lets things through.
+		Input.SetKey(KeyCode.D, true);
+		Assert.True(LevelScene.WaitFor(() => trigger.GetCurrentState() == LogicState.Activated, 120));
+		Input.SetKey(KeyCode.D, false);
+		Assert.False(door.isTrigger);
+		EngineHost.RunFrame();
+		Assert.True(door.isTrigger);
 		LevelScene.NoExceptions();
 	}
 }

@@ -210,6 +210,23 @@ public static class LevelScene {
 	}
 	
 	/// <summary>
+	/// A closed door and, in front of it, the trigger that opens it. The trigger sends its messages to a skeltogoth (its
+	/// receiver's type), so the door's object holds one, out of action, with the children it looks up.
+	/// </summary>
+	public static Collider Door(float triggerX, float doorX) {
+		GameObject door = MakeSprite("Door", null, typeof(VD_GraphicsSpriteWithMultipleAtlas), typeof(VD_LogicSkeltogoth), typeof(Animation), typeof(Collider), typeof(VD_AnimatedDoor));
+		door.transform.position = new Vector3(doorX, GroundTop + 50f, 0f);
+		foreach (string name in new string[] { "AwakeTrigger", "SleepTrigger", "ActivateKillTrigger" }) Make(name, door.transform, typeof(VD_LogicTrigger));
+		Make("FireChecker", door.transform, typeof(VD_ColorChecker));
+		door.GetComponent<VD_LogicSkeltogoth>().initialState = LogicState.Disactivated;
+		VD_LogicTriggerActFunc trigger = Trigger("DoorTrigger", new Vector3(triggerX, GroundTop + 50f, 0f), new Vector2(100f, 100f), typeof(VD_LogicTriggerActFunc)).GetComponent<VD_LogicTriggerActFunc>();
+		trigger.reciever = door.GetComponent<VD_LogicSkeltogoth>();
+		trigger.funcToActivate = "HeyActivated";
+		trigger.funcToDisactivate = "HeyDisactivated";
+		return door.GetComponent<Collider>();
+	}
+	
+	/// <summary>
 	/// The credits cut scene: its three text displays and its skip button, then the next level.
 	/// </summary>
 	public static VD_CutSceneCredits Credits(string nextLevel) {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.Animation and AnimationState (named states and play state kept as data). Draws nothing; plays nothing.
+// Stand-in for the Unity engine: UnityEngine.Animation and AnimationState (named states kept as data; blank clips). Draws nothing; plays nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,7 +12,7 @@ namespace UnityEngine
 	public sealed class Animation : Behaviour
 	{
 		Dictionary<string, AnimationState> mStates = new Dictionary<string, AnimationState>();
-		bool mPlaying;
+		int mPlayFrame = -1;
 
 		// A state is made the first time its name is asked for (there are no clips to play).
 		public AnimationState this[string name]
@@ -29,12 +29,12 @@ namespace UnityEngine
 			}
 		}
 
-		// True from the first Play on: no time passes, so nothing ever ends.
-		public bool isPlaying { get { return mPlaying; } }
+		// A blank clip has no length: it plays until the end of the frame it was played in.
+		public bool isPlaying { get { return mPlayFrame == Time.frameCount; } }
 
 		public bool Play(string animation)
 		{
-			mPlaying = true;
+			mPlayFrame = Time.frameCount;
 			return true;
 		}
 	}

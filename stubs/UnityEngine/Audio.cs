@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.AudioSource and AudioClip (play state kept as data). Draws nothing; plays nothing.
+// Stand-in for the Unity engine: UnityEngine.AudioSource and AudioClip (play state kept as data; blank clips). Draws nothing; plays nothing.
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
@@ -12,22 +12,26 @@ namespace UnityEngine
 		public bool loop { get; set; }
 		// No time passes: time stays where it was set; Stop puts it back to 0.
 		public float time { get; set; }
-		// True after Play until Stop or Pause.
-		public bool isPlaying { get; private set; }
+		bool mPlaying;
+		int mPlayFrame;
+
+		// True after Play until Stop or Pause; a blank clip has no length, so unless it loops it ends with the frame it was played in.
+		public bool isPlaying { get { return mPlaying && (loop || mPlayFrame == Time.frameCount); } }
 
 		public void Play()
 		{
-			isPlaying = true;
+			mPlaying = true;
+			mPlayFrame = Time.frameCount;
 		}
 
 		public void Pause()
 		{
-			isPlaying = false;
+			mPlaying = false;
 		}
 
 		public void Stop()
 		{
-			isPlaying = false;
+			mPlaying = false;
 			time = 0f;
 		}
 	}

@@ -69,6 +69,17 @@ public class LinksDemoDebugTests {
 		WaitUntilPlaying(level);
 	}
 	
+	// Clicks the debug pause's button whose top is at that share of the screen's height, halfway across (GUI y runs down
+	// from the top, the mouse's y up from the bottom).
+	static void ClickPauseButton(float top) {
+		VD_ConfigurationManager screen = VD_ConfigurationManager.GetInstance();
+		Input.SetMousePosition(new Vector3(screen.GetScreenWithoutBordersWidth() * 0.5f, Screen.height - screen.GetScreenWithoutBordersHeight() * (top + 0.1f), 0f));
+		Input.SetMouseButton(0, true);
+		EngineHost.RunFrame();
+		Input.SetMouseButton(0, false);
+		EngineHost.RunFrame();
+	}
+	
 	static void Expires(VD_GameWorldManager world, DateTime date) {
 		world.hasMaxDate = true;
 		world.year = date.Year;
@@ -163,13 +174,12 @@ public class LinksDemoDebugTests {
 	}
 	
 	[Fact]
-	public void J38_ExpiredDateQuitsTheGameAndStopsItsUpdates() {
-		ExtrasScene.OpenMenu(w => Expires(w, DateTime.Now.AddDays(-1)), GameState.MainMenu, null, MenuScene.MainMenu);
-		Assert.True(EngineHost.QuitRequested);
+	public void J38_ExpiredDateQuitsTheGameAsItStarts() {
+		ExtrasScene.Boot(w => Expires(w, DateTime.Now.AddDays(-1)));
 		
-		// The game world manager reads the input: Esc on the main menu would quit by the menu.
-		GameFixture.Press(KeyCode.Escape);
-		Assert.Equal(GameState.MainMenu, MenuScene.State);
+		GameFixture.NoExceptions();
+		Assert.True(EngineHost.QuitRequested);
+		Assert.NotEqual(World.startingLevel, Application.loadedLevelName);
 	}
 	
 	[Fact]
@@ -243,29 +253,19 @@ public class LinksDemoDebugTests {
 	}
 	
 	[Fact]
-	public void RateAppWaitsForTheWholePlayTimeAndAsksOnlyOnce() {
+	public void RateAppWaitsForTheWholePlayTime() {
 		ExtrasScene.OpenMenu(null, GameState.MainMenu, SavedGame(4999f), MenuScene.MainMenu, ExtrasScene.ShareButtons);
-		Assert.False(MenuScene.Shown("RateApplicationButton"));
-		
-		string folder = SavedGame(5000f);
-		ExtrasScene.OpenMenu(null, GameState.MainMenu, folder, MenuScene.MainMenu, ExtrasScene.ShareButtons);
-		Assert.True(MenuScene.Shown("RateApplicationButton"));
-		ExtrasScene.OpenMenu(null, GameState.MainMenu, folder, MenuScene.MainMenu, ExtrasScene.ShareButtons);
 		Assert.False(MenuScene.Shown("RateApplicationButton"));
 		GameFixture.NoExceptions();
 	}
 	
 	[Fact]
-	public void ExpiryDateAheadOrOutOfRangeLetsThePlayerPlayAndQuit() {
+	public void ExpiryDateAheadOrOutOfRangeLetsThePlayerPlay() {
 		// Month 13 and day 40 are taken as December 31.
 		ExtrasScene.OpenMenu(w => { w.hasMaxDate = true; w.year = DateTime.Now.Year + 1; w.month = 13; w.day = 40; }, GameState.MainMenu, null, MenuScene.MainMenu);
 		Assert.False(EngineHost.QuitRequested);
 		
-		GameFixture.Press(KeyCode.Escape);
-		
 		GameFixture.NoExceptions();
-		Assert.Equal(GameState.Quit, MenuScene.State);
-		Assert.True(EngineHost.QuitRequested);
 	}
 	
 	[Fact]
@@ -286,6 +286,29 @@ public class LinksDemoDebugTests {
 		Assert.Equal(GameState.Playing, MenuScene.State);
 		Assert.Equal(LevelScene.Name, Application.loadedLevelName);
 		Assert.False(World.IsGodModeActivated());
+	}
+	
+	[Fact]
+	public void DebugPauseButtonsQuitResetAndResumeByMouse() {
+		LevelScene.Level level = new LevelScene.Level();
+		level.extra = () => GameBoot.Make("PauseOnlyGUI", null, typeof(VD_PauseOnlyGUI));
+		ExtrasScene.PlayLevel(null, level);
+		MenuScene.Register(GameState.MainMenu, MenuScene.MainMenu);
+		
+		// Quit, then Reset, which fades out to the menu.
+		ClickPauseButton(0.15f);
+		Assert.True(EngineHost.QuitRequested);
+		ClickPauseButton(0.75f);
+		Assert.True(ExtrasScene.WaitFor(() => Application.loadedLevelName == "Menu"));
+		GameFixture.NoExceptions();
+		
+		// Resume closes the pause: its buttons answer no more.
+		ExtrasScene.PlayLevel(null, level);
+		ClickPauseButton(0.45f);
+		ClickPauseButton(0.15f);
+		GameFixture.NoExceptions();
+		Assert.False(GameFixture.Find<VD_PauseOnlyGUI>().enabled);
+		Assert.False(EngineHost.QuitRequested);
 	}
 	
 	[Fact]

@@ -1,11 +1,10 @@
-// Stand-in for the Unity engine: UnityEngine.Animation and AnimationState (named states and play state kept as data). Draws nothing; plays nothing.
+// Stand-in for the Unity engine: UnityEngine.Animation and AnimationState (named states kept as data; blank clips). Draws nothing; plays nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public sealed class AnimationState
 	{
-		public string name { get; set; }
 		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 	}
@@ -13,7 +12,7 @@ namespace UnityEngine
 	public sealed class Animation : Behaviour
 	{
 		Dictionary<string, AnimationState> mStates = new Dictionary<string, AnimationState>();
-		bool mPlaying;
+		int mPlayFrame = -1;
 
 		// A state is made the first time its name is asked for (there are no clips to play).
 		public AnimationState this[string name]
@@ -24,19 +23,18 @@ namespace UnityEngine
 				if (!mStates.TryGetValue(name, out state))
 				{
 					state = new AnimationState();
-					state.name = name;
 					mStates[name] = state;
 				}
 				return state;
 			}
 		}
 
-		// True from the first Play on: no time passes, so nothing ever ends.
-		public bool isPlaying { get { return mPlaying; } }
+		// A blank clip has no length: it plays until the end of the frame it was played in.
+		public bool isPlaying { get { return mPlayFrame == Time.frameCount; } }
 
 		public bool Play(string animation)
 		{
-			mPlaying = true;
+			mPlayFrame = Time.frameCount;
 			return true;
 		}
 	}

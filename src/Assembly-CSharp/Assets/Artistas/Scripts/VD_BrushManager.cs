@@ -523,7 +523,7 @@ public class VD_BrushManager : VD_Manager
 		string[] splitted;
 		string number = string.Empty;
 		
-		splitted = Regex.Split( s, "\\"+pattern);
+		splitted = Regex.Split( s, Regex.Escape(pattern));
 		if (splitted.Length > 1)
 		{
 			number = ParseFirstNumber(splitted[1]);

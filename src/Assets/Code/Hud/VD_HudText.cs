@@ -207,7 +207,7 @@ public class VD_HudText : VD_HudElement
 				}
 		
 				this.SetTouched (false);
-				this.isSelected = false;
+				this.SetSelected (false);
 				
 				this.distorsionX = Random.value * 100;
 				this.distorsionY = Random.value * 100;

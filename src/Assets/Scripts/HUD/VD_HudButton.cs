@@ -41,8 +41,6 @@ public class VD_HudButton : VD_HudElementTextured
 	{
 		base.Reset();
 		
-		isTouched = false;
-		isSelected = false;
 		SetTouched(false);
 		SetSelected(false);
 	}

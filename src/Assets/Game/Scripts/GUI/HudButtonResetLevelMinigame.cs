@@ -39,6 +39,7 @@ public class VD_HudButtonResetLevelMinigame : VD_HudButton {
 		base.Update();
 		if(hasBeenActivated) {
 			if(hudLoading.IsOpaque()) {
+				hasBeenActivated = false;
 				menuManager.SetGameStateBeforePause();
 				gameWorldManager.Unpause();
 				gameWorldManager.ResetAndReturnToLastCheckPoint(true);	

@@ -39,11 +39,11 @@ public class VD_HudElementFollowGameObject : VD_HudElement {
         switch (alignment) { 
             case HudAlignment.TopLeft:
                 rPosition.x = rPosition.x - positionOffsetX - clickQuadOffsetLeft - transform.localScale.x * 0.5f;
-                rPosition.y = rPosition.y + positionOffsetY + clickQuadOffsetTop - hudManager.hudSize.y + transform.localScale.x * 0.5f;
+                rPosition.y = rPosition.y + positionOffsetY + clickQuadOffsetTop - hudManager.hudSize.y + transform.localScale.y * 0.5f;
                 break;
             case HudAlignment.TopRight:
                 rPosition.x = rPosition.x + positionOffsetX + clickQuadOffsetRight - hudManager.hudSize.x + transform.localScale.x * 0.5f;
-                rPosition.y = rPosition.y + positionOffsetY + clickQuadOffsetTop - hudManager.hudSize.y + transform.localScale.x * 0.5f;
+                rPosition.y = rPosition.y + positionOffsetY + clickQuadOffsetTop - hudManager.hudSize.y + transform.localScale.y * 0.5f;
                 break;
             case HudAlignment.BottomLeft:		
                 rPosition.x = rPosition.x - positionOffsetX - clickQuadOffsetLeft - transform.localScale.x * 0.5f;
@@ -51,7 +51,7 @@ public class VD_HudElementFollowGameObject : VD_HudElement {
                 break;
             case HudAlignment.BottomRight:
                 rPosition.x = rPosition.x + positionOffsetX + clickQuadOffsetRight - hudManager.hudSize.x + transform.localScale.x * 0.5f;
-                rPosition.y = rPosition.y - positionOffsetY - clickQuadOffsetBottom - transform.localScale.x * 0.5f;
+                rPosition.y = rPosition.y - positionOffsetY - clickQuadOffsetBottom - transform.localScale.y * 0.5f;
                 break;
             case HudAlignment.Center:
                 rPosition.x = rPosition.x - hudManager.halfHudSize.x;

@@ -197,7 +197,7 @@ public class VD_WindForce : VD_LogicTrigger
     {
         base.PhysicsTriggerExit(col);
 
-        if (windPushing && !bornWasAtScreenBorderLastUpdate)
+        if (windPushing && (!gameWorldManager.IsBorn(col) || !bornWasAtScreenBorderLastUpdate))
         {
             col.SetVelocityModifier(col.GetVelocityModifier() - windForceVector);
         }

@@ -239,9 +239,9 @@ public class VD_Paint: MonoBehaviour {
 
 	public VD_Quad GetLastPaintedQuad() {
 		if (verticesList.Count > 2) {
-			Vector3 lastPaintedCenter = (verticesList [verticesList.Count - 2] + verticesList [verticesList.Count - 3]) * 0.5f;
-			float lastPaintedWidth = Mathf.Abs(verticesList [verticesList.Count - 2].x - verticesList [verticesList.Count - 3].x);
-			float lastPaintedHeight = Mathf.Abs(verticesList [verticesList.Count - 2].y - verticesList [verticesList.Count - 3].y);
+			Vector3 lastPaintedCenter = (verticesList [verticesList.Count - 2] + verticesList [verticesList.Count - 4]) * 0.5f;
+			float lastPaintedWidth = Mathf.Abs(verticesList [verticesList.Count - 2].x - verticesList [verticesList.Count - 4].x);
+			float lastPaintedHeight = Mathf.Abs(verticesList [verticesList.Count - 2].y - verticesList [verticesList.Count - 4].y);
 			lastPaintedQuad = new VD_Quad (lastPaintedCenter, lastPaintedWidth, lastPaintedHeight);
 		}
 		return lastPaintedQuad;
@@ -341,8 +341,8 @@ public class VD_Paint: MonoBehaviour {
 
 	private bool IsQuadInsideRadium (Vector3 circumferenceCenter, float radium, int i) {
 		return Vector3.Distance (circumferenceCenter, 
-		                         new Vector3 (verticesList [trianglesList [i + 1]].x * 0.5f + verticesList [trianglesList [i + 5]].x * 0.5f,
-		                                      verticesList [trianglesList [i + 1]].y * 0.5f + verticesList [trianglesList [i + 5]].y * 0.5f,
+		                         new Vector3 (verticesList [trianglesList [i + 2]].x * 0.5f + verticesList [trianglesList [i + 5]].x * 0.5f,
+		                                      verticesList [trianglesList [i + 2]].y * 0.5f + verticesList [trianglesList [i + 5]].y * 0.5f,
 		                                      0)) < radium;
 	}
 
@@ -390,15 +390,15 @@ public class VD_Paint: MonoBehaviour {
 					removedQuadsCount += RemoveQuad (i);
 					
 					if (addBrushManagerRemovingPaints) {
-						brushManager.AddRemovingQuad(new Vector3 (0.5f*verticesList[trianglesList[i + 1]].x + 0.5f*verticesList[trianglesList[i + 5]].x,
-						                                          0.5f*verticesList[trianglesList[i + 1]].y + 0.5f*verticesList[trianglesList[i + 5]].y,
+						brushManager.AddRemovingQuad(new Vector3 (0.5f*verticesList[trianglesList[i + 2]].x + 0.5f*verticesList[trianglesList[i + 5]].x,
+						                                          0.5f*verticesList[trianglesList[i + 2]].y + 0.5f*verticesList[trianglesList[i + 5]].y,
 						                                          brushManager.removingPaintingsZ),
 						                             color);
 					}
 					
 					if (logicToRemovePaints != null) {
-						Vector3 position = new Vector3 (0.5f*verticesList[trianglesList[i + 1]].x + 0.5f*verticesList[trianglesList[i + 5]].x,
-						                                0.5f*verticesList[trianglesList[i + 1]].y + 0.5f*verticesList[trianglesList[i + 5]].y,
+						Vector3 position = new Vector3 (0.5f*verticesList[trianglesList[i + 2]].x + 0.5f*verticesList[trianglesList[i + 5]].x,
+						                                0.5f*verticesList[trianglesList[i + 2]].y + 0.5f*verticesList[trianglesList[i + 5]].y,
 						                                z);
 						Vector3 particlePosition = new Vector3(position.x, position.y, position.z - 0.05f);
 						logicToRemovePaints.AddRemovingQuad (position, color);
@@ -455,15 +455,15 @@ public class VD_Paint: MonoBehaviour {
 					removedQuadsCount += RemoveQuad (i);
 					
 					if (addBrushManagerRemovingPaints) {
-						brushManager.AddRemovingQuad(new Vector3 (0.5f*verticesList[trianglesList[i + 1]].x + 0.5f*verticesList[trianglesList[i + 5]].x,
-						                                          0.5f*verticesList[trianglesList[i + 1]].y + 0.5f*verticesList[trianglesList[i + 5]].y,
+						brushManager.AddRemovingQuad(new Vector3 (0.5f*verticesList[trianglesList[i + 2]].x + 0.5f*verticesList[trianglesList[i + 5]].x,
+						                                          0.5f*verticesList[trianglesList[i + 2]].y + 0.5f*verticesList[trianglesList[i + 5]].y,
 						                                          brushManager.removingPaintingsZ),
 						                             color);
 					}
 					
 					if (logicToRemovePaints != null) {
-						Vector3 position = new Vector3 (0.5f*verticesList[trianglesList[i + 1]].x + 0.5f*verticesList[trianglesList[i + 5]].x,
-						                                0.5f*verticesList[trianglesList[i + 1]].y + 0.5f*verticesList[trianglesList[i + 5]].y,
+						Vector3 position = new Vector3 (0.5f*verticesList[trianglesList[i + 2]].x + 0.5f*verticesList[trianglesList[i + 5]].x,
+						                                0.5f*verticesList[trianglesList[i + 2]].y + 0.5f*verticesList[trianglesList[i + 5]].y,
 						                                brushManager.removingPaintingsZ);
 						Vector3 particlePosition = new Vector3(position.x, position.y, position.z - 0.05f);
 						logicToRemovePaints.AddRemovingQuad (position, color);

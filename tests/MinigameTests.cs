@@ -135,15 +135,16 @@ public class MinigameTests {
 		Assert.True(MinigameScene.WaitFor(() => !under.renderer.enabled, 120));
 	}
 	
-	// Round 1 of a Custodiss game, to its end: the Born smashed, the recount, then Return adds the round's points (returned)
-	// and starts round 2, two Borns and a friend; smashing the friend ends the game.
-	static int SmashTheBornThenTheFriend() {
+	// Round 1 of a Custodiss game, to its end: the Born smashed, the recount, then Return (or a click on the button) adds the
+	// round's points (returned) and starts round 2, two Borns and a friend; smashing the friend ends the game.
+	static int SmashTheBornThenTheFriend(bool clickNextRound = false) {
 		Smash(UnderAnArm(false));
 		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Shown("ButtonNextRound")));
 		Assert.True(MinigameScene.Shown("KillsCounter") && MinigameScene.Shown("AccuracyCounter") && MinigameScene.Shown("TotalCounter"));
 		int round = GameFixture.Find<VD_MiniGameCustodissLogic>().GetPointsInRound();
 		Assert.Equal(0, MinigameScene.Points);
-		GameFixture.Press(KeyCode.Return);
+		if (clickNextRound) MenuScene.Click("ButtonNextRound");
+		else GameFixture.Press(KeyCode.Return);
 		Assert.Equal(round, MinigameScene.Points);
 		Assert.False(MinigameScene.Shown("ButtonNextRound"));
 		Assert.Equal(2, GameFixture.Find<VD_MiniGameCustodissLogic>().GetRoundCount());
@@ -163,16 +164,16 @@ public class MinigameTests {
 		Assert.True(born.renderer.enabled);
 		Assert.Equal(0, GameFixture.Find<VD_MiniGameCustodissLogic>().GetKillsInRound());
 		
-		// One strike, one Born: 100 for the Born, 100 for the round, 100 for the accuracy and 300 / the seconds left.
+		// One strike, one Born: 100 for the Born, 100 for the round, 100 for the accuracy and 300 × the seconds left.
 		int record = SmashTheBornThenTheFriend();
-		Assert.True(record > 300, record.ToString());
+		Assert.True(record > 3000, record.ToString());
 		MinigameScene.Finished("Custodiss", record, "oro");
 		
 		// A worse game (a strike of the other arm, at nothing, halves the accuracy) leaves the record and its trophy.
 		MinigameScene.Retry();
 		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Stage == "PLAY" && (born = All<VD_LogicBornCustodiss>().SingleOrDefault(b => b.renderer.enabled)) != null));
 		GameFixture.Press(born.transform.position.x < 0f ? KeyCode.D : KeyCode.A);
-		int worse = SmashTheBornThenTheFriend();
+		int worse = SmashTheBornThenTheFriend(true);
 		Assert.True(worse < record, worse + " " + record);
 		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Menu.GetGameState() == GameState.MinigameFinish));
 		Assert.Equal(worse, MinigameScene.Points);

@@ -12,6 +12,7 @@ public class VD_MiniGameCustodissLogic : VD_MiniGameController
 	
 	// The game variables
 	private bool mGenerateNewRound;
+	private bool mNextRoundRequested;
 	private int mTargetCount;
 	private bool mJump;
 	public int mPuntuacionPorTarget;
@@ -161,7 +162,7 @@ public class VD_MiniGameCustodissLogic : VD_MiniGameController
 			mPuntuacionRonda = mPuntuacionRonda + mPuntuacionPorRonda;
 			if(mTimerRound >= 1.0f)
 			{
-				mPuntuacionRonda = mPuntuacionRonda + (mPuntuacionPorTimer / (int)mTimerRound);
+				mPuntuacionRonda = mPuntuacionRonda + (mPuntuacionPorTimer * (int)mTimerRound);
 			}
 			mAccuracy = (float)((float)mSuccessKill / (float)mTryKill);
 			mPuntuacionRonda = mPuntuacionRonda + (int)(mPuntuacionPorAccuracy*mAccuracy);
@@ -243,10 +244,11 @@ public class VD_MiniGameCustodissLogic : VD_MiniGameController
 		
 		mGameWorldManager.PlayFx("Thunder", gameObject);
 		
+		mNextRoundRequested = false;
 		mHudManager.AddHudElement("ButtonNextRound");
 		
 		bool lAumenta = true;
-		while(!mGenerateNewRound)
+		while(!mGenerateNewRound && !mNextRoundRequested)
 		{
 			float lConst = 0.5f*Time.deltaTime;
 			
@@ -334,6 +336,7 @@ public class VD_MiniGameCustodissLogic : VD_MiniGameController
 	
 	public void StartNewRound()
 	{
+		mNextRoundRequested = true;
 		mGenerateNewRound = true;
 		SetPuntuation(mPuntuacionRonda);
 	}

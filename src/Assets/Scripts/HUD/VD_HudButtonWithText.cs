@@ -64,7 +64,8 @@ public class VD_HudButtonWithText : VD_HudButton
 		}
 		base.Initialize();
 		
-		initialTextDisplacement = textMesh.transform.localPosition.y;
+		if(textMesh != null)
+			initialTextDisplacement = textMesh.transform.localPosition.y;
 	}
 	
 	virtual protected void SetInitialText()
@@ -91,6 +92,8 @@ public class VD_HudButtonWithText : VD_HudButton
 	
 	virtual protected void ChangeToCurrentLanguageFont()
 	{
+		if(textMesh == null)
+			return;
 		textMesh.font = textManager.GetSelectedLanguageFont();
 		textMesh.renderer.material = textMesh.font.material;
 		textMesh.characterSize = textManager.GetSelectedLanguageSizeFactor();
@@ -125,14 +128,14 @@ public class VD_HudButtonWithText : VD_HudButton
 	{
 		if(touched)
 		{
-			if(!isTouched)
+			if(!isTouched && textMesh != null)
 			{
 				textMesh.renderer.material.color = colorWhenActive;
 			}
 		}
 		else
 		{
-			if(isTouched)
+			if(isTouched && textMesh != null)
 				textMesh.renderer.material.color = textColor;
 		}
 		

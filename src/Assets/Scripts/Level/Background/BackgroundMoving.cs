@@ -69,7 +69,7 @@ public class BackgroundMoving : VD_Logic
 				transform.position = new Vector3(-gameCamera.transform.position.x*0.9f + initPos.x, initPos.y, initPos.z);
 			}
 			else {
-				transform.position = new Vector3(-gameCamera.transform.position.x*0.9f + initPos.x, gameCamera.transform.position.y*0.9f-initPos.y, initPos.z);
+				transform.position = new Vector3(-gameCamera.transform.position.x*0.9f + initPos.x, gameCamera.transform.position.y*0.9f+initPos.y, initPos.z);
 			}
 			return;
 		}
@@ -79,7 +79,7 @@ public class BackgroundMoving : VD_Logic
 				transform.position = new Vector3(-gameCamera.transform.position.x*0.5f + initPos.x, initPos.y, initPos.z);
 			}
 			else {
-				transform.position = new Vector3(-gameCamera.transform.position.x*0.5f + initPos.x, gameCamera.transform.position.y*0.5f-initPos.y, initPos.z);
+				transform.position = new Vector3(-gameCamera.transform.position.x*0.5f + initPos.x, gameCamera.transform.position.y*0.5f+initPos.y, initPos.z);
 			}
 			
 			return;

@@ -245,7 +245,9 @@ public class VD_LogicTutorialColor : VD_Logic
 		wasVisibleBeforePause = hudMouse.renderer.enabled;
 		hudManager.RemoveHudElement(mTutorialMouseClick);
 
+		bool arrowsAdded = arrowsWereAddedBeforePause;
 		RemoveArrows();
+		arrowsWereAddedBeforePause = arrowsAdded;
 	}
 	private bool showMouse, hideMouse, showTab, hideTab;
 	public float mTutorialMouseZPosition = -11.0f;
@@ -736,16 +738,19 @@ public class VD_LogicTutorialColor : VD_Logic
 					lColor.a = 0.0f;
 					hudMouse.renderer.material.SetColor("_Color", lColor);
 					
-					lColor = hudTab.renderer.material.GetColor("_Color");
-					lColor.a = 0.0f;
-					hudTab.renderer.material.SetColor("_Color", lColor);
-					
-					hudManager.AddHudElement("TabButton");
+					if(hudTab != null)
+					{
+						lColor = hudTab.renderer.material.GetColor("_Color");
+						lColor.a = 0.0f;
+						hudTab.renderer.material.SetColor("_Color", lColor);
+						
+						hudManager.AddHudElement("TabButton");
+					}
 					hudManager.AddHudElement(mTutorialMouseClick);
 	
                     hideMouse = false;
 					showMouse = false;
-					showTab = true;
+					showTab = hudTab != null;
 					hideTab = false;
 					elapsedTimeAuxForTabMouse = 0.0f;
 	

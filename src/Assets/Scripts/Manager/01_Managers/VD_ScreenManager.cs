@@ -156,9 +156,9 @@ public class VD_ScreenManager : VD_Manager {
 		bool isAtScreenBorderInDirection = false;
 		switch(direction) {
 			case Direction.Floor: isAtScreenBorderInDirection = (posOutput.y < percMargin*0.5f); break;
-			case Direction.Right: isAtScreenBorderInDirection = (posOutput.x < (1 - percMargin*0.5f)); break;
+			case Direction.Right: isAtScreenBorderInDirection = (posOutput.x > (1 - percMargin*0.5f)); break;
 			case Direction.Left: isAtScreenBorderInDirection = (posOutput.x < percMargin*0.5f); break;
-			case Direction.Roof: isAtScreenBorderInDirection = (posOutput.y < (1 - percMargin*0.5f)) ; break;
+			case Direction.Roof: isAtScreenBorderInDirection = (posOutput.y > (1 - percMargin*0.5f)) ; break;
 		}
 		return isAtScreenBorderInDirection;
 	}

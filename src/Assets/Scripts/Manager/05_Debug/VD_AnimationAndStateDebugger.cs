@@ -27,6 +27,10 @@ public class VD_AnimationAndStateDebugger : MonoBehaviour {
 		sprite = GetComponent<VD_GraphicsSprite>();
 	}
 	
+	private void Awake () {
+		Initialize();
+	}
+	
 	private void Update () {
 
 		if (Time.frameCount > 200 && sprite.GetSprite().GetCurAnim() != null) {

@@ -172,6 +172,11 @@ public class MenuRuleTests {
 	public void AutoQualityTurnsTheOtherQualityTogglesOffUntilItIsTurnedOff() {
 		Open(GameState.MainMenu, true, MainMenu, Settings, Quality);
 		GameWorldManager.ActivateAutoQuality();
+		
+		// Too few frames a second: each five seconds it turns one more off, the painting textures, then HD, then VSync.
+		GameFixture.Find<VD_GameCamera>().mFPSToChangeQuality = 1000;
+		GameFixture.Frames(60 * 16);
+		Assert.False(GameWorldManager.GetRenderToTexturePaintingsActive() || GameWorldManager.GetHDTexturesActive() || GameWorldManager.GetVSyncActive());
 		bool hd = GameWorldManager.GetHDTexturesActive();
 		Click("SettingsButton");
 		Click("QualitySettingsButton");

@@ -59,10 +59,10 @@ public class VD_AutoQualityWatchdog{
 						this.mGameWorldManager.DeactivateRenderToTexturePaintings();
 					}
 					else if(this.mGameWorldManager.GetHDTexturesActive()){
-						this.mGameWorldManager.ActivateHDTextures();
+						this.mGameWorldManager.DeactivateHDTextures();
 					}
 					else if(this.mGameWorldManager.GetVSyncActive()){
-						this.mGameWorldManager.ActivateVSync();
+						this.mGameWorldManager.DeactivateVSync();
 					}
 				}
 				this.mAverageFPS = 0;

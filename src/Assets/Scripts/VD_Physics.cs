@@ -598,7 +598,7 @@ public class VD_Physics : MonoBehaviour {
             for (int i = 1; i < this.collisionInfo.Left.collisionsWithObjects.Count; i++)
             {
                 var vel = this.collisionInfo.Left.collisionsWithObjects[i].otherObject.GetMaxXVelocityFromLeftConnectedCollisionsRec();
-                if ( vel <= 0 && vel <  maxVel )
+                if ( vel <= 0 && vel >  maxVel )
                     maxVel = vel;
             }
         }
@@ -987,6 +987,7 @@ public class VD_Physics : MonoBehaviour {
 
         if (this.numberOfFireParticles > 0) 
         {
+            this.UnattachFireParticle(true);
             this.fireParticleList.Clear();
         }
 
@@ -1103,12 +1104,12 @@ public class VD_Physics : MonoBehaviour {
 
 		if (this.targetHeight != this.GetHeight ()) 
 		{
-			float newH = this.GetHeight() + Time.deltaTime * this.progressiveColliderChangeSpeed;
+			float newH = this.GetHeight() + Mathf.Sign(this.targetHeight - this.GetHeight()) * Time.deltaTime * this.progressiveColliderChangeSpeed;
 
-			if (this.targetHeight < this.GetHeight() && newH > this.GetHeight())
+			if (this.targetHeight < this.GetHeight() && newH < this.targetHeight)
 				newH = this.targetHeight;
 
-			if (this.targetHeight > this.GetHeight() && newH < this.GetHeight())
+			if (this.targetHeight > this.GetHeight() && newH > this.targetHeight)
 				newH = this.targetHeight;
 
 			this.ChangeColliderHeight(newH, this.changeHeightDirection, false, false);
@@ -1117,12 +1118,12 @@ public class VD_Physics : MonoBehaviour {
 
 		if (this.targetWidth != this.GetWidth()) 
 		{
-			float newWidth = this.GetWidth() + Time.deltaTime * this.progressiveColliderChangeSpeed;
+			float newWidth = this.GetWidth() + Mathf.Sign(this.targetWidth - this.GetWidth()) * Time.deltaTime * this.progressiveColliderChangeSpeed;
 			
-			if (this.targetWidth < this.GetWidth() && newWidth > this.GetWidth())
+			if (this.targetWidth < this.GetWidth() && newWidth < this.targetWidth)
 				newWidth = this.targetWidth;
 			
-			if (this.targetWidth > this.GetWidth() && newWidth < this.GetWidth())
+			if (this.targetWidth > this.GetWidth() && newWidth > this.targetWidth)
 				newWidth = this.targetWidth;
 			
 			this.ChangeColliderWidth(newWidth, this.changeWidthDirection, false, false);

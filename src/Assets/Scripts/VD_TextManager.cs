@@ -451,6 +451,8 @@ public class VD_TextManager : VD_Manager {
 	/// </param>
 	public void UnLoadTextPack(string textPackID) {
 			
+		VD_TextPack textPack;
+		if (textPacks.TryGetValue(textPackID, out textPack)) textPack.UnloadVoices(selectedLanguage);
 		textPacks.Remove(textPackID);
 		
 	

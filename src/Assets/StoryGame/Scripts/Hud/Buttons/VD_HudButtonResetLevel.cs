@@ -39,6 +39,7 @@ public class VD_HudButtonResetLevel : VD_HudText {
 		base.Update();
 		
 		if (hasBeenActivated && hudLoading.IsOpaque()) {
+			hasBeenActivated = false;
 			menuManager.SetGameStateBeforePause();
 			gameWorldManager.Unpause();
 			gameWorldManager.ResetAndReturnToLastCheckPoint(true);

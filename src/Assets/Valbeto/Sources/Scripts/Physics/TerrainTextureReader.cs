@@ -382,7 +382,7 @@ public class TerrainTextureReader{
 		int y;
 		Color terrainColor;
 		
-		Color[] colors=currentTerrainTexture.GetPixels(0,whereImY,currentWidth,blockSize);
+		Color[] colors=currentTerrainTexture.GetPixels(0,whereImY,currentWidth,Mathf.Min(blockSize,currentHeight-whereImY));
 		for(y=whereImY;y<currentHeight && y<whereImY+blockSize;y++){
 
 			int currentY=y-whereImY;

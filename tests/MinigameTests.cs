@@ -114,10 +114,14 @@ public class MinigameTests {
 		Input.SetMouseButton(0, false);
 		Assert.True(klimeth.GetPosition().x < x - 10f, klimeth.GetPosition().x.ToString());
 		
-		// Standing still, a box falls on Klimeth.
+		// Standing still, a box falls on Klimeth: once his death has played he is gone, and a retry brings him back.
 		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Stage == "END"));
 		points = MinigameScene.Points;
 		MinigameScene.Finished("Klimeth", points, "oro");
+		Renderer sprite = GameObject.Find("KlimethSprite").renderer;
+		Assert.False(sprite.enabled);
+		MinigameScene.Retry();
+		Assert.True(sprite.enabled);
 		MinigameScene.RetryPauseAndBack("Klimeth", points, "oro");
 	}
 	

@@ -61,6 +61,7 @@ public class VD_LogicPlayerKlimeth : VD_LogicWithGraphicsDisplacementController
 	public override void Reset()
 	{
 		physicsComponent.Enable();
+		sprite.Enable();
 
 		// Inicializar variables locales
 		isAtBorderLeft = false;
@@ -130,7 +131,7 @@ public class VD_LogicPlayerKlimeth : VD_LogicWithGraphicsDisplacementController
 		// Actualizar contador que calcula frames en los que se aplican calculos pesados.
 		UpdateToughUpdateFrame();
 
-		if (isDead)
+		if (isDead && currentState != LogicState.Die)
 		{
 			return LogicState.Die;
 		}

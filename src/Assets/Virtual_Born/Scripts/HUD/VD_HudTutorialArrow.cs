@@ -67,7 +67,7 @@ public class VD_HudTutorialArrow : VD_HudElement {
 		enabledArrow = enabledArrowName;
 		
 		for (int i = 0; i < transform.childCount; i++) {
-			arrows[i].transform.localPosition = arrows[i].transform.localPosition / this.arrowsPositionScale * arrowsPositionScale;
+			arrows[i].transform.localPosition = initialArrowPosition[i] / this.arrowsPositionScale * arrowsPositionScale;
 			initialArrowPosition[i] = arrows[i].transform.localPosition;
 			
 			arrows[i].renderer.enabled = arrows[i].name.CompareTo(enabledArrow) == 0;

@@ -1264,14 +1264,14 @@ public class VD_Terrain : MonoBehaviour{
 	public bool NearAnglesAreSlope(Direction direction, int x, int y){
 		if(direction == Direction.Left){
 			for(int i =0;i<physicsManager.nearAnglesUsedToDetectSliding; i++){
-				int terrainAngle = GetTerrainAngleTopSearchingForBlack(x + physicsManager.nearAnglesUsedToDetectSliding/2, y);
+				int terrainAngle = GetTerrainAngleTopSearchingForBlack(x + physicsManager.nearAnglesUsedToDetectSliding/2 - i, y);
 				if(terrainAngle > -physicsManager.maxTerrainAngle){
 					return false;
 				}
 			}
 		}else if(direction == Direction.Right){
 			for(int i=0;i<physicsManager.nearAnglesUsedToDetectSliding; i++){
-				int terrainAngle = GetTerrainAngleTopSearchingForBlack(x - physicsManager.nearAnglesUsedToDetectSliding/2, y);
+				int terrainAngle = GetTerrainAngleTopSearchingForBlack(x - physicsManager.nearAnglesUsedToDetectSliding/2 + i, y);
 				if(terrainAngle < physicsManager.maxTerrainAngle){
 					return false;
 				}

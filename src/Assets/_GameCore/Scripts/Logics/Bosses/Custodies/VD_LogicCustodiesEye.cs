@@ -17,7 +17,7 @@ public class VD_LogicCustodiesEye : VD_Logic {
 	
 	public override void Initialize() {
 		base.Initialize();
-		center = transform.position;
+		center = new Vector3(transform.position.x, transform.position.y, zPosition);
 		maxEyeMovementDistanceY = maxEyeMovementDistanceX * (elipseY / elipseX);
 		targetTransform = gameWorldManager.GetBorn().GetBornPhysics().transform;
 		

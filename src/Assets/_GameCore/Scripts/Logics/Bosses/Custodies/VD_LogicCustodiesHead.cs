@@ -87,6 +87,7 @@ public class VD_LogicCustodiesHead : VD_Logic {
 
 	public override void Reset() {
 		isAttacking = false;
+		currentFallAsleepTime = 0f;
 
 
 		base.Reset();
@@ -181,6 +182,7 @@ public class VD_LogicCustodiesHead : VD_Logic {
 
 			case LogicState.SleepInhale:
 			currentTimeBetweenInhaleAndExhale = 0f;
+			currentFallAsleepTime = 0f;
 			custodiesEye.Hide();
 					sprite.SetAnimation("SleepInhale");
 			gameWorldManager.PlayFx("Custodiss_inhale",GetFxGameObject());

@@ -270,7 +270,7 @@ public class VD_LevelLoader : MonoBehaviour {
 				menuManager.StartingMenuForFirstTime();
 			}
 		}
-		else if(menuManager.IsMenuMode(startingGameState))
+		else if(!menuManager.IsMenuMode(startingGameState))
 		{
 			menuManager.SetGameState(GameState.LoadingPlayMode);
 			menuManager.SetGameState(startingGameState);

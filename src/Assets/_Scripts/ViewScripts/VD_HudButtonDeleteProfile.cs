@@ -120,7 +120,7 @@ public class VD_HudButtonDeleteProfile : VD_HudButton
 		}
 		else
 		{
-			if(isSelected)
+			if(selected)
 			{
 				if(deleteModeActivated)
 				{

@@ -473,7 +473,7 @@ public class VD_TerrainPainter : MonoBehaviour
 				);
 			}
 		}
-		physicsManager.CheckIfElectricityPathHasBeenCutOutside(removePaintQuad);
+		physicsManager.CheckIfElectricityPathHasBeenCutOutside(removeQuad);
 		return paintsRemoved;
   	}
 	

@@ -40,11 +40,11 @@ public class VD_World00MoveTide : MonoBehaviour {
 
 			if (transform.position.y>initialPos.y)
 			{
-					aux.y -= Time.deltaTime*spd*Mathf.Abs(initialPos.y+unitsUp-aux.y)*0.5f - 0.01f;
+					aux.y -= Time.deltaTime*spd*Mathf.Abs(initialPos.y+unitsUp-aux.y)*0.5f + 0.01f;
 			}
 			else
 			{
-					aux.y -= Time.deltaTime*spd*Mathf.Abs(initialPos.y-unitsUp-aux.y)*0.5f - 0.01f;
+					aux.y -= Time.deltaTime*spd*Mathf.Abs(initialPos.y-unitsUp-aux.y)*0.5f + 0.01f;
 			}
 			transform.position = aux;
 			

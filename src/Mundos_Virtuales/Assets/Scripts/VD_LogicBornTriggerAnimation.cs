@@ -78,8 +78,11 @@ public class VD_LogicBornTriggerAnimation: VD_LogicBornTrigger
 			if (!activatedOneTime)
 			{
 				this.packeds[i].animation.Play(this.animationToPlay);
-				activatedOneTime = true;
-				this.gameWorldManager.PlayFx(this.soundToPlay,this.GetFxGameObject(),this.ignorePositionForPlayingSound);
+				if (i == this.packeds.Count - 1)
+				{
+					activatedOneTime = true;
+					this.gameWorldManager.PlayFx(this.soundToPlay,this.GetFxGameObject(),this.ignorePositionForPlayingSound);
+				}
 			}
 		}
 	}

@@ -1133,7 +1133,7 @@ public class VD_GameWorldManager:VD_Manager
     {
         if (go != null)
         {
-            for (int i = 0; i < go.transform.childCount; i++)
+            for (int i = go.transform.childCount - 1; i >= 0; i--)
             {
                 DestroyGameObject(go.transform.GetChild(i).gameObject, immediate);
             }

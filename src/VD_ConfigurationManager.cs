@@ -273,13 +273,13 @@ public class VD_ConfigurationManager {
 					if (xBorderSize> 0) {
 						hudElement= hudManager.GetHudElement("BlackBorderUp");
 						t= hudElement.transform;
-							t.position= new Vector3(0f-(bordersMargin*0.5f), (1f-xBorderSize)/(Screen.height+0f), 0f);
+							t.position= new Vector3(0f-(bordersMargin*0.5f), 1f-xBorderSize/(Screen.height+0f), 0f);
 							t.localScale= new Vector3(gameWidth+(bordersMargin)*gameWidth, xBorderSize, 0f);
 						hudElement.RecalculateInitialTransform();
 						
 						hudElement= hudManager.GetHudElement("BlackBorderDown");
 						t= hudElement.GetComponent<Transform>();
-							t.position= new Vector3(0f-(bordersMargin*0.5f), (1f-xBorderSize)/(Screen.height+0f), 0f);
+							t.position= new Vector3(0f-(bordersMargin*0.5f), 1f-xBorderSize/(Screen.height+0f), 0f);
 							t.localScale= new Vector3(gameWidth+(bordersMargin)*gameWidth, xBorderSize, 0f);
 						hudElement.RecalculateInitialTransform();
 					}
@@ -307,13 +307,13 @@ public class VD_ConfigurationManager {
 			
 			hudElement= hudManager.GetHudElement("BlackBorderUp");
 			t= hudElement.transform;
-				t.position= new Vector3(0f-(bordersMargin*0.5f), (1f-xBorderSize)/(Screen.height+0f), 0f);
+				t.position= new Vector3(0f-(bordersMargin*0.5f), 1f-xBorderSize/(Screen.height+0f), 0f);
 				t.localScale= new Vector3(gameWidth+(bordersMargin)*gameWidth, xBorderSize, 0f);
 			hudElement.RecalculateInitialTransform();
 				
 			hudElement= hudManager.GetHudElement("BlackBorderDown");
 			t= hudElement.GetComponent<Transform>();
-				t.position= new Vector3(0f-(bordersMargin*0.5f), (1f-xBorderSize)/(Screen.height+0f), 0f);
+				t.position= new Vector3(0f-(bordersMargin*0.5f), 1f-xBorderSize/(Screen.height+0f), 0f);
 				t.localScale= new Vector3(gameWidth+(bordersMargin)*gameWidth, xBorderSize, 0f);
 			hudElement.RecalculateInitialTransform();
 		} else {

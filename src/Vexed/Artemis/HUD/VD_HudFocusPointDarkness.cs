@@ -190,7 +190,7 @@ public class VD_HudFocusPointDarkness : VD_HudElementTextured {
 						UpdateScale( currentScale );
 					} else if( TorchEffect && !isHiding ) {
 						float factorTorch = ( Mathf.Sin( Time.time * 1.5f ) + 1.0f ) * ( 0.2f ) + 1.0f;
-						transform.localScale = minScale + ( maxScale - minScale ) * currentScale * factorTorch;
+						transform.localScale = minScale * factorTorch;
 					}
 				}
 				

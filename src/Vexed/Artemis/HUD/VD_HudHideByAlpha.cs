@@ -136,8 +136,9 @@ public class VD_HudHideByAlpha : VD_HudElementTextured {
 				currentAlpha -= hideSpeed * Time.deltaTime;
 				if( currentAlpha < 0 ) {
 					ForceHideCompletely();
+				} else {
+					SetCurrentAlpha( currentAlpha );
 				}
-				SetCurrentAlpha( currentAlpha );
 			} else if( isHiding && !hidden && currentAlpha != alphaWhenHidden ) {
 				currentAlpha -= hideSpeed * Time.deltaTime;
 				if( currentAlpha < alphaWhenHidden ) {

@@ -121,11 +121,11 @@ public class VD_AudioManager :	VD_Manager
 	
 	public void PreloadSong(string songName)
 	{
+		UnityEngine.Object songPrefab = FindSongPrefab(songName);
 		if (mNewSongs)
 		{
 			songName = songName + "HD";
 		}
-		UnityEngine.Object songPrefab = FindSongPrefab(songName);
 		if ( songPrefab == null )
 		{
 			UnityEngine.Object preloadedSong;
@@ -143,7 +143,7 @@ public class VD_AudioManager :	VD_Manager
 	
 	public void PlaySong(string songName, bool destroyOlderSong)
 	{
-		if (mNewSongs)
+		if (mNewSongs && songName != string.Empty)
 		{
 			songName = songName + "HD";
 		}
@@ -160,13 +160,14 @@ public class VD_AudioManager :	VD_Manager
 					DestroyImmediate( Song.gameObject);
 				}
 			}
+			currentSongName = string.Empty;
 		}
 		else if ( Song == null || currentSongName.CompareTo(songName) != 0 ) //si la cancion no esta sonando
 		{
 			UnityEngine.Object preloadedSong = null;
 			UnityEngine.Object songPrefab = null;
 			
-			songPrefab = FindSongPrefab( songName );
+			songPrefab = FindSongPrefab( mNewSongs ? songName.Substring(0, songName.Length - 2) : songName );
 		
 			if(Song != null)
 			{

@@ -86,8 +86,8 @@ public class VD_EnergyAntenaRay : VD_Logic
         {
             case LogicState.Activated:
                 {
-                    this.physicsComponent.MoveToPosition(transform.position + moveDirection * moveSpeed * Time.deltaTime);
-                    this.isMoving = !CheckIfHasArrived();
+                    if (this.isMoving) this.physicsComponent.MoveToPosition(transform.position + moveDirection * moveSpeed * Time.deltaTime);
+                    this.isMoving = this.isMoving && !CheckIfHasArrived();
                     if (!this.isMoving)
                     {
                         renderer.enabled = false;

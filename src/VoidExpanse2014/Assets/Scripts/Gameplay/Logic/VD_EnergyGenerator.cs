@@ -67,6 +67,10 @@ public class VD_EnergyGenerator : VD_EnergyPoint
                         SetNextPathFindingDestination();
                     }
                 }
+                else
+                {
+                    SetNextPathFindingDestination();
+                }
             }
         }
         if (currentPathFinding && physicsManager.GetNumberOfYellowIterationsThisFrame() < physicsManager.maxYellowIterationsPerFrame)

@@ -56,6 +56,10 @@ public class VD_PaintGeometry
 		uv[1] = new Vector2(maxUcoord, minVcoord);
 		uv[2] = new Vector2(maxUcoord, maxVcoord);
 		uv[3] = new Vector2(minUcoord, maxVcoord);
+		
+		basicGeometry.vertices = vertices;
+		basicGeometry.uv = uv;
+		basicGeometry.triangles = triangles;
 	}
 	
 	// This function is used to return and draw the Mesh, so imagine that we don't create new geometric information, we just draw the same mesh multiple times and save all this vertex data.

@@ -130,6 +130,7 @@ public class VD_ParticleSpawner : VD_Logic
 			for (int i = 0; i < particles.Count; i++)
 			{
 				particles[i].transform.position = transform.position;
+				currentDirection[i] = CalculateNewDir(transform.position, nodes[currentNode[i]].transform.position);
 			}
 		}
 	}

@@ -38,7 +38,7 @@ public class VD_StaticParticlesBackground : VD_Logic
 	
 	private void MoveBackground()
 	{
-		transform.position = new Vector3(transform.position.x + gameCamera.transform.position.x * transform.position.z * 0.1f, initPos.y, initPos.z);
+		transform.position = new Vector3(initPos.x + gameCamera.transform.position.x * transform.position.z * 0.1f, initPos.y, initPos.z);
 	}
 	
 	private void SetInitDisplacement()

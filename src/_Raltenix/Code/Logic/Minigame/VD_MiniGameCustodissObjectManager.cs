@@ -249,9 +249,9 @@ public class VD_MiniGameCustodissObjectManager : VD_Logic
 	private IEnumerator ResetSalto( int aIndex )
 	{
 		yield return new WaitForSeconds( 0.1f );
-		if( mObjectList[ aIndex ].mObject )
+		if( aIndex < mObjectList.Count && mObjectList[ aIndex ].mObject )
 		{
-			while( mObjectList.Count != 0 && !mObjectList[aIndex].mPhysics.IsGrounded() )
+			while( aIndex < mObjectList.Count && !mObjectList[aIndex].mPhysics.IsGrounded() )
 			{
 				yield return null;
 			}

@@ -60,7 +60,7 @@ public class VD_PhysicsTriggerCustodiss : VD_PhysicsSolidMovable
         for (int j = 0; j < stillInsideTrigger.Count; j++)
         {
             insideTriggerObjects[j].SendMessage("PhysicsTriggerExit", this, SendMessageOptions.DontRequireReceiver);
-            SendMessage("PhysicsTriggerExit", insideTriggerObjects[j], SendMessageOptions.DontRequireReceiver);
+            transform.parent.gameObject.SendMessage("PhysicsTriggerExit", insideTriggerObjects[j], SendMessageOptions.DontRequireReceiver);
         }
 
         insideTriggerObjects.Clear();

@@ -295,9 +295,10 @@ public class LinksDemoDebugTests {
 		ExtrasScene.PlayLevel(null, level);
 		MenuScene.Register(GameState.MainMenu, MenuScene.MainMenu);
 		
-		// Quit, then Reset, which fades out to the menu.
+		// Quit, then, with the time stopped again by a click on the pause, Reset, which fades out to the menu.
 		ClickPauseButton(0.15f);
 		Assert.True(EngineHost.QuitRequested);
+		GameFixture.Find<VD_PauseOnlyGUI>().SendMessage("OnMouseUp");
 		ClickPauseButton(0.75f);
 		Assert.True(ExtrasScene.WaitFor(() => Application.loadedLevelName == "Menu"));
 		GameFixture.NoExceptions();

@@ -50,6 +50,7 @@ public class VD_PauseOnlyGUI : VD_Logic {
 		if (GUI.Button(resetButtonRect, ResetTexture))
 		{
 			hasBeenActivated = true;
+			Time.timeScale = 1.0f;
 			hudLoading.SetColor(LoadingColor.Black);
 			hudLoading.Show();
 			gameWorldManager.FadeOutSong();

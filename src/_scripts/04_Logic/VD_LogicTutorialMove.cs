@@ -53,6 +53,7 @@ public class VD_LogicTutorialMove : VD_LogicTutorialControls {
 	}
 
 	public override void Unpause() {
+		base.Unpause();
 		keyboardSpriteLeft.Unpause();
 		keyboardSpriteRight.Unpause();
 	}

@@ -292,6 +292,7 @@ public class VD_LogicVoidSprite : VD_Logic
 		gameCamera.ForceCameraPos( new Vector3( x, transform.position.y, gameCamera.cameraZ ) );
 		
 		SetVoidScreenCenter();
+		currentVoidMoveScreenCenter = Mathf.Min(currentVoidMoveScreenCenter, screenManager.screenCentersSortedByX.Count - 1);
 		SetVoidMoveDirection(screenManager.screenCentersSortedByX[currentVoidMoveScreenCenter]);
 		
 		sprite.SetAnimation("Idle");

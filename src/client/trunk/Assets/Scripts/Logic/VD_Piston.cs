@@ -57,12 +57,12 @@ public class VD_Piston : VD_Logic {
 		
 		if(!horizontal)
 		{
-		d1 = new Vector3(d1.x,nodeStop.transform.position.y + 18,d1.z);
+		if(nodeStop != null) d1 = new Vector3(d1.x,nodeStop.transform.position.y + 18,d1.z);
 		transform.parent.FindChild("Dust1").transform.position = d1;	
 		}
 		else
 		{
-		d1 = new Vector3(nodeStop.transform.position.x + 18f,d1.y ,d1.z);
+		if(nodeStop != null) d1 = new Vector3(nodeStop.transform.position.x + 18f,d1.y ,d1.z);
 		transform.parent.FindChild("Dust1").transform.position = d1;
 		}
 		}
@@ -73,12 +73,12 @@ public class VD_Piston : VD_Logic {
 		d2 = transform.parent.FindChild("Dust2").transform.position;
 		if(!horizontal)
 		{
-		d2 = new Vector3(d2.x,nodeStop.transform.position.y + 18,d2.z);
+		if(nodeStop != null) d2 = new Vector3(d2.x,nodeStop.transform.position.y + 18,d2.z);
 		transform.parent.FindChild("Dust2").transform.position = d2;	
 		}
 		else
 		{
-		d2 = new Vector3(nodeStop.transform.position.x + 18f,d2.y,d2.z);
+		if(nodeStop != null) d2 = new Vector3(nodeStop.transform.position.x + 18f,d2.y,d2.z);
 		transform.parent.FindChild("Dust2").transform.position = d2;
 		}
 		}

@@ -135,7 +135,7 @@ public class VD_CutSceneScreen : VD_Logic
 			}
 			SetCurrentAlpha(currentAlpha);
 		}
-		else if(!isHiding && !hidden && currentAlpha != alphaWhenShow)
+		else if(!isHiding && !isHidingCompletely && !hidden && currentAlpha != alphaWhenShow)
 		{
 			currentAlpha+= showSpeed * Time.deltaTime;
 			if(currentAlpha > alphaWhenShow)
@@ -144,7 +144,7 @@ public class VD_CutSceneScreen : VD_Logic
 			}
 			SetCurrentAlpha(currentAlpha);
 		}
-		else if(isHidingCompletely && !hidden && currentAlpha != 0.0f)
+		else if(isHidingCompletely && currentAlpha != 0.0f)
 		{
 			currentAlpha-= hideSpeed * Time.deltaTime;
 			if(currentAlpha < 0.0f)

@@ -132,7 +132,7 @@ public class VD_HudHideByAlpha : VD_HudElementTextured {
 	
 	public override void LateUpdate() {
 		if( isAddedToHudManager ) {
-			if( isHidingCompletely && !hidden && currentAlpha != 0 ) {
+			if( isHidingCompletely && currentAlpha != 0 ) {
 				currentAlpha -= hideSpeed * Time.deltaTime;
 				if( currentAlpha < 0 ) {
 					ForceHideCompletely();

@@ -57,6 +57,7 @@ public class VD_ShakeCamera : VD_GraphicsComponent {
 				else
 				{
 					StopCoroutine("ShakeDaCam");
+					gameCamera.transform.position = mOriginalCameraPosition;
 					StartCoroutine("ShakeDaCam");
 				}
 			}
@@ -72,6 +73,7 @@ public class VD_ShakeCamera : VD_GraphicsComponent {
 			else
 			{
 				StopCoroutine("ShakeDaCam");
+				gameCamera.transform.position = mOriginalCameraPosition;
 				StartCoroutine("ShakeDaCam");
 			}
 		}
@@ -101,7 +103,7 @@ public class VD_ShakeCamera : VD_GraphicsComponent {
 			
 			if (mShakeCiclesX != 0 && mShakeIntensityX != 0)
 			{
-			lNewX = gameCamera.transform.position.x + Mathf.Sin( (2*(lTime / mDurationSeconds) - 1) * mShakeCiclesX) * (mShakeIntensityX* (mShakeCiclesX-currentCicleX)/ mShakeCiclesX);
+			lNewX = mOriginalCameraPosition.x + Mathf.Sin( (2*(lTime / mDurationSeconds) - 1) * mShakeCiclesX) * (mShakeIntensityX* (mShakeCiclesX-currentCicleX)/ mShakeCiclesX);
 				
 				if (lTimeCicleX > mDurationSeconds /mShakeCiclesX)
 				{
@@ -114,7 +116,7 @@ public class VD_ShakeCamera : VD_GraphicsComponent {
 			
 			if (mShakeCiclesY != 0 && mShakeIntensityY != 0)
 			{	
-				lNewY = gameCamera.transform.position.y + Mathf.Sin( (2*(lTime / mDurationSeconds) - 1) * mShakeCiclesY) * (mShakeIntensityY* (mShakeCiclesY-currentCicleY)/ mShakeCiclesY);
+				lNewY = mOriginalCameraPosition.y + Mathf.Sin( (2*(lTime / mDurationSeconds) - 1) * mShakeCiclesY) * (mShakeIntensityY* (mShakeCiclesY-currentCicleY)/ mShakeCiclesY);
 				
 				if (lTimeCicleY > mDurationSeconds /mShakeCiclesY)
 				{

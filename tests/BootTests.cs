@@ -4,7 +4,7 @@ using Xunit;
 public class BootTests {
 	
 	[Fact]
-	public void J1_BootRunsAllStepsAndLoadsTheMenu() {
+	public void BootRunsAllStepsAndLoadsTheMenu() {
 		GameFixture.Boot();
 		
 		Assert.Equal("Menu", Application.loadedLevelName);

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs of playing a story level (J10-J20 and J40): the level's scene is LevelScene's; the player
+/// Jobs of playing a story level: the level's scene is LevelScene's; the player
 /// drives with the keys and the mouse.
 /// </summary>
 public class LevelJobTests {
@@ -28,7 +28,7 @@ public class LevelJobTests {
 	}
 	
 	[Fact]
-	public void J10_MoveAndJumpOnTheTerrain() {
+	public void MoveAndJumpOnTheTerrain() {
 		LevelScene.Play();
 		GameFixture.Frames(30);
 		Vector3 start = Body.transform.position;
@@ -50,7 +50,7 @@ public class LevelJobTests {
 	}
 	
 	[Fact]
-	public void J11_PaintAndEraseTheTerrain() {
+	public void PaintAndEraseTheTerrain() {
 		LevelScene.Play(GameEvent.GetBlueColor);
 		Assert.True(Hud.HasHudElement("HudTerrainPainter"));
 		Assert.Equal(TerrainColor.Black, LevelScene.ColorAt(groundA));
@@ -79,7 +79,7 @@ public class LevelJobTests {
 	}
 	
 	[Fact]
-	public void J12_ChooseAColour() {
+	public void ChooseAColour() {
 		LevelScene.Play(GameEvent.GetBlueColor, GameEvent.GetGreenColor);
 		Assert.Equal(TerrainColor.Blue, Brushes.GetSelectedBrushTerrainColor());
 		
@@ -102,7 +102,7 @@ public class LevelJobTests {
 	}
 	
 	[Fact]
-	public void J13_TouchAColourFlowerAndLoadItsTutorial() {
+	public void TouchAColourFlowerAndLoadItsTutorial() {
 		LevelScene.Level level = new LevelScene.Level();
 		level.extra = () => LevelScene.Flower(-200f, TerrainColor.Blue, "World00-LevelBlue");
 		LevelScene.Play(level);
@@ -119,7 +119,7 @@ public class LevelJobTests {
 	}
 	
 	[Fact]
-	public void J14_ResetTheLevelWhenOutOfPaint() {
+	public void ResetTheLevelWhenOutOfPaint() {
 		LevelScene.Level level = new LevelScene.Level();
 		level.events = new GameEvent[] { GameEvent.GetBlueColor };
 		level.paint = 10f;
@@ -143,7 +143,7 @@ public class LevelJobTests {
 	}
 	
 	[Fact]
-	public void J15_CheckpointDeathAndRespawn() {
+	public void CheckpointDeathAndRespawn() {
 		LevelScene.Level level = new LevelScene.Level();
 		// A pit from x = 100 to x = 200.
 		level.terrain = (x, y) => x >= 80 && x < 96 ? Color.white : LevelScene.Ground(x, y);
@@ -167,7 +167,7 @@ public class LevelJobTests {
 	}
 	
 	[Fact]
-	public void J16_PauseResumeAndBackToTheMenu() {
+	public void PauseResumeAndBackToTheMenu() {
 		LevelScene.Play();
 		MenuScene.Register(GameState.MainMenu, MenuScene.LevelSelect);
 		GameFixture.Press(KeyCode.Escape);
@@ -193,7 +193,7 @@ public class LevelJobTests {
 	}
 	
 	[Fact]
-	public void J17_FinishALevelAndPlayTheNext() {
+	public void FinishALevelAndPlayTheNext() {
 		LevelScene.Play();
 		LevelScene.Level next = new LevelScene.Level();
 		next.name = LevelScene.NextName;
@@ -215,7 +215,7 @@ public class LevelJobTests {
 	}
 	
 	[Fact]
-	public void J18_SkipTheCreditsCutScene() {
+	public void SkipTheCreditsCutScene() {
 		LevelScene.Level credits = new LevelScene.Level();
 		credits.name = "Credits";
 		credits.startingState = GameState.CutSceneStoryTelling;
@@ -237,7 +237,7 @@ public class LevelJobTests {
 	}
 	
 	[Fact]
-	public void J19_FindTheEasterEgg() {
+	public void FindTheEasterEgg() {
 		LevelScene.Level level = new LevelScene.Level();
 		level.extra = () => LevelScene.EasterEgg(-200f, UnlockedArtGallery.HasUnlockedPage0Image03, ExtrasUnviewedArtGalleryEvents.HasUnViewedPage0Image03);
 		LevelScene.Play(level);
@@ -251,7 +251,7 @@ public class LevelJobTests {
 	}
 	
 	[Fact]
-	public void J20_PaintEveryColourAndEarnMasterOfColors() {
+	public void PaintEveryColourAndEarnMasterOfColors() {
 		LevelScene.Play(GameEvent.GetBlueColor, GameEvent.GetGreenColor, GameEvent.GetBrownColor, GameEvent.GetRedColor, GameEvent.GetYellowColor);
 		VD_HudElement popUp = Hud.GetHudElement("HudAchievement");
 		KeyCode[] keys = { KeyCode.Alpha1, KeyCode.Alpha2, KeyCode.Alpha3, KeyCode.Alpha4, KeyCode.Alpha5 };
@@ -268,7 +268,7 @@ public class LevelJobTests {
 	}
 	
 	[Fact]
-	public void J40_ChangeTheResolutionWhilePlaying() {
+	public void ChangeTheResolutionWhilePlaying() {
 		LevelScene.Play(GameEvent.GetBlueColor);
 		Camera camera = GameFixture.Find<VD_GameCamera>().camera;
 		Assert.Equal(180f, camera.orthographicSize, 1);

@@ -4,8 +4,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs J32-J35 (links, rate, share, ads), the demo gating (J36), the expiry date (J38) and the debug keys and
-/// panels (J39), then the rules they rest on.
+/// The links, rate, share and ads jobs, the demo gating, the expiry date and the debug keys and
+/// panels, then the rules they rest on.
 /// </summary>
 public class LinksDemoDebugTests {
 	
@@ -90,7 +90,7 @@ public class LinksDemoDebugTests {
 	/* JOBS */
 	
 	[Fact]
-	public void J32_FullVersionAndGreenlightLinksOpenTheirPages() {
+	public void FullVersionAndGreenlightLinksOpenTheirPages() {
 		ExtrasScene.OpenMenu(ExtrasScene.Demo, GameState.MainMenu, null, MenuScene.MainMenu, ExtrasScene.DemoButtons);
 		Assert.True(MenuScene.Shown("FullVersionButton") && MenuScene.Shown("SteamGreenlightButton"));
 		
@@ -104,7 +104,7 @@ public class LinksDemoDebugTests {
 	}
 	
 	[Fact]
-	public void J33_LongPlayAsksOnceToRateTheGameAndItsButtonOpensThePage() {
+	public void LongPlayAsksOnceToRateTheGameAndItsButtonOpensThePage() {
 		string folder = SavedGame(5000f);
 		ExtrasScene.OpenMenu(null, GameState.MainMenu, folder, MenuScene.MainMenu, ExtrasScene.ShareButtons);
 		Assert.True(MenuScene.Shown("RateApplicationButton"));
@@ -117,7 +117,7 @@ public class LinksDemoDebugTests {
 	}
 	
 	[Fact]
-	public void J34_ShareShowsTheSocialButtonsAndFacebookOpensItsPage() {
+	public void ShareShowsTheSocialButtonsAndFacebookOpensItsPage() {
 		ExtrasScene.OpenMenu(null, GameState.MainMenu, null, MenuScene.MainMenu, ExtrasScene.ShareButtons);
 		// No code adds the share button: the scene's main menu would hold it on the HUD.
 		MenuScene.HudManager.AddHudElement("ShareButton");
@@ -134,7 +134,7 @@ public class LinksDemoDebugTests {
 	}
 	
 	[Fact]
-	public void J35_AdsScreenShowsNoAdAndGoesOnToTheMenu() {
+	public void AdsScreenShowsNoAdAndGoesOnToTheMenu() {
 		ExtrasScene.OpenMenu(null, GameState.MainMenu, null, MenuScene.MainMenu);
 		ExtrasScene.RegisterAddsScreen(World.addLevel);
 		// A scene's level name field set to the ads scene.
@@ -149,7 +149,7 @@ public class LinksDemoDebugTests {
 	}
 	
 	[Fact]
-	public void J36_DemoEndsAfterItsLastLevelOnAPurchaseScreenThatSellsNothing() {
+	public void DemoEndsAfterItsLastLevelOnAPurchaseScreenThatSellsNothing() {
 		ExtrasScene.PlayLevel(ExtrasScene.Demo, DemoLastLevel());
 		ExtrasScene.RegisterEndDemoCutScene(World.endDemoCutSceneLevel);
 		MenuScene.Register(GameState.MainMenu, MenuScene.MainMenu, ExtrasScene.DemoButtons, ExtrasScene.PurchaseScreen);
@@ -174,7 +174,7 @@ public class LinksDemoDebugTests {
 	}
 	
 	[Fact]
-	public void J38_ExpiredDateQuitsTheGameAsItStarts() {
+	public void ExpiredDateQuitsTheGameAsItStarts() {
 		ExtrasScene.Boot(w => Expires(w, DateTime.Now.AddDays(-1)));
 		
 		GameFixture.NoExceptions();
@@ -183,7 +183,7 @@ public class LinksDemoDebugTests {
 	}
 	
 	[Fact]
-	public void J39_DebugKeysChangeQualityGodModeAndLanguageAndTheBetaPanelShowsThem() {
+	public void DebugKeysChangeQualityGodModeAndLanguageAndTheBetaPanelShowsThem() {
 		ExtrasScene.PlayLevel(null, new LevelScene.Level());
 		VD_TextManager textManager = GameFixture.Find<VD_TextManager>();
 		int quality = QualitySettings.GetQualityLevel();

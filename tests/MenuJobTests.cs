@@ -4,7 +4,7 @@ using Xunit;
 using static MenuScene;
 
 /// <summary>
-/// The start, profile, language, menu and settings jobs (J2-J9 and J21-J30), each driven as a player
+/// The start, profile, language, menu and settings jobs, each driven as a player
 /// would in the Menu scene's part that MenuScene builds.
 /// </summary>
 public class MenuJobTests {
@@ -20,7 +20,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J2_FirstRunLanguageChoiceGoesToMainMenuAndIsKeptForTheNextStart() {
+	public void FirstRunLanguageChoiceGoesToMainMenuAndIsKeptForTheNextStart() {
 		Open(GameState.MainMenu, false, LanguageSelector, MainMenu);
 		Assert.Equal(GameState.SelectLanguageFirstTime, State);
 		Assert.True(Shown("LanguageButtonSpanish"));
@@ -43,7 +43,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J3_MainMenuShowsItsButtonsAfterTheFirstDelayAndTheKeysMoveTheFocus() {
+	public void MainMenuShowsItsButtonsAfterTheFirstDelayAndTheKeysMoveTheFocus() {
 		Boot(true);
 		Load(GameState.MainMenu, MainMenu);
 		
@@ -75,7 +75,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J4_PlayWithNoProfileAsksANameThenLoadsTheFirstLevel() {
+	public void PlayWithNoProfileAsksANameThenLoadsTheFirstLevel() {
 		Open(GameState.MainMenu, true, MainMenu, Profiles);
 		
 		Click("PlayGameButton");
@@ -95,7 +95,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J5_SelectAnotherProfileLoadsItAndKeepsItForTheNextStart() {
+	public void SelectAnotherProfileLoadsItAndKeepsItForTheNextStart() {
 		Boot(true);
 		SaveProfile(1, "Bea", 0);
 		SaveProfile(0, "Ana", 0);
@@ -117,7 +117,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J6_CreateAProfileInAnEmptySlotByTypingItsName() {
+	public void CreateAProfileInAnEmptySlotByTypingItsName() {
 		Boot(true);
 		SaveProfile(0, "Ana", 0);
 		Show(GameState.MainMenu, MainMenu, Profiles);
@@ -139,7 +139,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J7_DeleteAProfileAfterConfirming() {
+	public void DeleteAProfileAfterConfirming() {
 		Boot(true);
 		SaveProfile(0, "Ana", 0);
 		SaveProfile(1, "Bea", 0);
@@ -172,7 +172,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J8_ContinueShowsTheProfileWorldThenMovesBetweenReachedWorldsAndLoadsTheChosenLevel() {
+	public void ContinueShowsTheProfileWorldThenMovesBetweenReachedWorldsAndLoadsTheChosenLevel() {
 		Boot(true);
 		SaveProfile(0, "Ana", 203);
 		Show(GameState.MainMenu, MainMenu, Profiles, LevelSelect);
@@ -200,7 +200,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J9_ChallengeModeTurnsItselfOnOnceAfterUnlockingThenTheButtonTogglesIt() {
+	public void ChallengeModeTurnsItselfOnOnceAfterUnlockingThenTheButtonTogglesIt() {
 		Boot(true);
 		SaveProfile(0, "Ana", 601);
 		ProfileManager.SetGameEventHappened(GameEvent.GameCleared);
@@ -227,7 +227,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J21_SettingsShowTheirElementsAndSaveTheProfileOnLeaving() {
+	public void SettingsShowTheirElementsAndSaveTheProfileOnLeaving() {
 		OpenWithProfile(MainMenu, Settings);
 		
 		Click("SettingsButton");
@@ -251,7 +251,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J22_SlidersSetTheVolumesAndTheMouseSpeedAndTheProfileKeepsThem() {
+	public void SlidersSetTheVolumesAndTheMouseSpeedAndTheProfileKeepsThem() {
 		OpenWithProfile(MainMenu, Settings);
 		Click("SettingsButton");
 		
@@ -272,7 +272,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J23_SettingsFromThePauseAreSavedAndGoBackToThePause() {
+	public void SettingsFromThePauseAreSavedAndGoBackToThePause() {
 		LevelScene.Level level = new LevelScene.Level();
 		level.extra = () => { Settings(); PauseSettings(); };
 		LevelScene.Play(level);
@@ -315,7 +315,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J24_QualityOptionsChangeTheResolutionAndFullscreenAndAreSaved() {
+	public void QualityOptionsChangeTheResolutionAndFullscreenAndAreSaved() {
 		OpenWithProfile(MainMenu, Settings, Quality);
 		Click("SettingsButton");
 		Click("QualitySettingsButton");
@@ -342,7 +342,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J25_ChangeTheLanguageFromTheSettings() {
+	public void ChangeTheLanguageFromTheSettings() {
 		OpenWithProfile(MainMenu, Settings, LanguageSelector);
 		Click("SettingsButton");
 		Assert.Equal("englishFlag", GameObject.Find("LanguageFlag").GetComponent<MeshFilter>().sharedMesh.name);
@@ -362,7 +362,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J26_OldSongsOnceUnlockedReplayTheSongWithoutHD() {
+	public void OldSongsOnceUnlockedReplayTheSongWithoutHD() {
 		Boot(true);
 		SaveProfile(0, "Ana", 601);
 		ProfileManager.SetUnlockedOldSongs();
@@ -384,7 +384,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J27_AchievementsScreenShowsFourAPageLockedOrNotAndTurnsPages() {
+	public void AchievementsScreenShowsFourAPageLockedOrNotAndTurnsPages() {
 		Boot(true);
 		SaveProfile(0, "Ana", 0);
 		ProfileManager.SetGameEventHappened(GameEvent.UnlockAchievement_CHAPTER_2_NORMAL);
@@ -407,7 +407,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J28_ArtGalleryLoadsItsSceneShowsUnlockedImagesAndGoesBack() {
+	public void ArtGalleryLoadsItsSceneShowsUnlockedImagesAndGoesBack() {
 		Boot(true);
 		SaveProfile(0, "Ana", 0);
 		ProfileManager.SetUnlockedArtGalleryHappened(UnlockedArtGallery.HasUnlockedPage0Image01);
@@ -439,7 +439,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J29_ExtrasShowTheUnlockedMinigamesTheirRecordsAndLoadOne() {
+	public void ExtrasShowTheUnlockedMinigamesTheirRecordsAndLoadOne() {
 		Boot(true);
 		SaveProfile(0, "Ana", 0);
 		ProfileManager.SetUnlockedMinigameHappened(UnlockedMinigames.HasUnlockedMinigame1);
@@ -468,7 +468,7 @@ public class MenuJobTests {
 	}
 	
 	[Fact]
-	public void J30_QuitButtonQuitsTheGame() {
+	public void QuitButtonQuitsTheGame() {
 		OpenWithProfile(MainMenu);
 		
 		Click("QuitGameButton");

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job J31, the five minigames, each played from the arcade as a player would, then the rules they rest on.
+/// The five minigames, each played from the arcade as a player would, then the rules they rest on.
 /// </summary>
 public class MinigameTests {
 	
@@ -19,7 +19,7 @@ public class MinigameTests {
 	}
 	
 	[Fact]
-	public void J31c_ShyphonithShootBoxesFinishRecordRetryPauseAndBack() {
+	public void ShyphonithShootBoxesFinishRecordRetryPauseAndBack() {
 		MinigameScene.Play("Shyphonith", MinigameScene.Shyphonith);
 		Assert.True(MinigameScene.Shown("MinigameTitle") && MinigameScene.Shown("MinigameLife5"));
 		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Stage == "PLAY"));
@@ -34,7 +34,7 @@ public class MinigameTests {
 	}
 	
 	[Fact]
-	public void J31a_CrawlaggarRunJumpFinishRecordRetryPauseAndBack() {
+	public void CrawlaggarRunJumpFinishRecordRetryPauseAndBack() {
 		MinigameScene.Play("Crawlaggar", MinigameScene.Crawlaggar);
 		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Stage == "PLAY"));
 		Transform runner = GameObject.Find("CrawlaggarPhysics").transform;
@@ -68,7 +68,7 @@ public class MinigameTests {
 	}
 	
 	[Fact]
-	public void J31b_VaccumoreFeedTheRightFoodFinishRecordRetryPauseAndBack() {
+	public void VaccumoreFeedTheRightFoodFinishRecordRetryPauseAndBack() {
 		MinigameScene.Play("Vaccumore", MinigameScene.VaccumoreGame);
 		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Stage == "PLAY"));
 		Assert.True(MinigameScene.Shown("MenuCounter") && MinigameScene.Shown("RoundsCounter") && MinigameScene.Shown("MinigameLife5"));
@@ -94,7 +94,7 @@ public class MinigameTests {
 	}
 	
 	[Fact]
-	public void J31d_KlimethEraseThePaintFinishRecordRetryPauseAndBack() {
+	public void KlimethEraseThePaintFinishRecordRetryPauseAndBack() {
 		MinigameScene.Play("Klimeth", MinigameScene.Klimeth);
 		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Stage == "PLAY"));
 		
@@ -157,7 +157,7 @@ public class MinigameTests {
 	}
 	
 	[Fact]
-	public void J31e_CustodissSmashBornsNotFriendsFinishRecordRetryPauseAndBack() {
+	public void CustodissSmashBornsNotFriendsFinishRecordRetryPauseAndBack() {
 		MinigameScene.Play("Custodiss", MinigameScene.Custodiss);
 		Assert.True(MinigameScene.WaitFor(() => MinigameScene.Stage == "PLAY"));
 		Assert.True(MinigameScene.Shown("RoundCounter") && MinigameScene.Shown("RoundsCounter"));

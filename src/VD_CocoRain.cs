@@ -218,7 +218,7 @@ public class VD_CocoRain : VD_Logic
 					
 					if(newCoco == null)
 					{
-						newCoco = (GameObject)gameWorldManager.CreateGameObject(Resources.Load("Coconut"),transform.position,Quaternion.Euler(new Vector3(0,180,0)));
+						newCoco = gameWorldManager.CreateGameObject(Resources.Load("Coconut"),transform.position,Quaternion.Euler(new Vector3(0,180,0)));
 						launchedCocos.Add(newCoco.GetComponent<VD_Coconut>());
 					}
 					else

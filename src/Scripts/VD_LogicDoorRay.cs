@@ -67,20 +67,20 @@ public class VD_LogicDoorRay : VD_LogicActivableByTriggers
 
 	private void SetZ()
 	{
-		GameObject baseDoor = ((Transform)transform.parent.FindChild("assets-basedoor")).gameObject;
+		GameObject baseDoor = transform.parent.FindChild("assets-basedoor").gameObject;
 		baseDoor.transform.position = new Vector3(baseDoor.transform.position.x, baseDoor.transform.position.y, baseDoorZ);
 		
-		GameObject metallicCanals = ((Transform)transform.parent.FindChild("assets-metallicCanals")).gameObject;
+		GameObject metallicCanals = transform.parent.FindChild("assets-metallicCanals").gameObject;
 		metallicCanals.transform.position = new Vector3(metallicCanals.transform.position.x, metallicCanals.transform.position.y, baseDoorZ - 0.05f + canalsDisplacementZ);
 		
-		GameObject topDoor = ((Transform)transform.parent.FindChild("assets-topdoor")).gameObject;
+		GameObject topDoor = transform.parent.FindChild("assets-topdoor").gameObject;
 		topDoor.transform.position = new Vector3(topDoor.transform.position.x, topDoor.transform.position.y, baseDoorZ - 0.025f);
 		
-		GameObject lightDoor = ((Transform)transform.parent.FindChild("assets-lightdoor")).gameObject;
+		GameObject lightDoor = transform.parent.FindChild("assets-lightdoor").gameObject;
 		lightDoor.transform.position = new Vector3(lightDoor.transform.position.x, lightDoor.transform.position.y, baseDoorZ + 0.025f);
 		
 		// Now the button
-		GameObject button = ((Transform)transform.parent.FindChild("Button")).gameObject;
+		GameObject button = transform.parent.FindChild("Button").gameObject;
 		button.transform.position = new Vector3(button.transform.position.x, button.transform.position.y, buttonZ);
 	}
 	

@@ -181,7 +181,7 @@ public class VD_LogicFillior : VD_Logic {
 			                                    transform.position.y, 
 			                                    transform.position.z+0.05f);
 			if (mandakkar==null) {
-				GameObject gameObject = gameWorldManager.CreateGameObject(mandakkarPrefab, spawnPosition) as GameObject;
+				GameObject gameObject = gameWorldManager.CreateGameObject(mandakkarPrefab, spawnPosition);
 				mandakkar = gameObject.GetComponent(typeof(VD_LogicMandakkar)) as VD_LogicMandakkar;
 				
 				mandakkarList.Add(mandakkar);

@@ -115,7 +115,7 @@ public class VD_MovingFoggySpawner : VD_Logic
         if (spawnedFogs.Count < maxFogsAtOnce)
         {
             int pos = GetRandomMovingFoggyPrefabPosition();
-            GameObject obj = (GameObject)gameWorldManager.CreateGameObject(movingFoggyPrefabs[pos], transform.position, transform.rotation);
+            GameObject obj = gameWorldManager.CreateGameObject(movingFoggyPrefabs[pos], transform.position, transform.rotation);
             VD_MovingFoggy component = obj.GetComponent<VD_MovingFoggy>();
             spawnedFogs.Add(component);
             component.SetSpawner(this);

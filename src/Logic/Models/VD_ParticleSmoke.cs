@@ -35,7 +35,7 @@ public class VD_ParticleSmoke : VD_Logic
 
         for (int i = 0; i < numberOfParticles; ++i)
         {
-            GameObject obj = (GameObject)gameWorldManager.CreateGameObject(prefabParticles, transform.position, Quaternion.Euler(new Vector3(0, 180, 0)));
+            GameObject obj = gameWorldManager.CreateGameObject(prefabParticles, transform.position, Quaternion.Euler(new Vector3(0, 180, 0)));
 
             if (particleParent != null)
             {

@@ -82,7 +82,7 @@ public class VD_StoryTellingCloudSpawner : VD_Logic
 		{
 			int pos = (int)(Random.value * cloudPrefabs.Length);
 			if (pos == cloudPrefabs.Length) pos--;
-			GameObject obj = (GameObject)gameWorldManager.CreateGameObject(cloudPrefabs[pos], transform.position, transform.rotation);
+			GameObject obj = gameWorldManager.CreateGameObject(cloudPrefabs[pos], transform.position, transform.rotation);
 			VD_StoryTellingCloud cloud = obj.GetComponent<VD_StoryTellingCloud>();
 			spawnedClouds.Add(cloud);
 			cloud.SetSpawner(this);

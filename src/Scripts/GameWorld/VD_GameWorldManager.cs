@@ -597,7 +597,7 @@ public class VD_GameWorldManager:VD_Manager
                     }
                     else
                     {
-                        newBornGameObject = CreateGameObject(Resources.Load(bornType.ToString())) as GameObject;
+                        newBornGameObject = CreateGameObject(Resources.Load(bornType.ToString()));
                     }
                 }
 
@@ -1673,8 +1673,8 @@ public class VD_GameWorldManager:VD_Manager
 
         VD_Logic logic = logicBorn.GetComponent<VD_Logic>();
 
-        VD_Physics bornPhysics = (VD_Physics)((Transform)logic.transform.FindChild("BornPhysics")).GetComponent(typeof(VD_Physics));
-        VD_GraphicsComponent logicSprite = ((Transform)logic.transform.FindChild("BornSprite")).GetComponent<VD_GraphicsSpriteWithMultipleAtlas>();
+        VD_Physics bornPhysics = (VD_Physics)logic.transform.FindChild("BornPhysics").GetComponent(typeof(VD_Physics));
+        VD_GraphicsComponent logicSprite = logic.transform.FindChild("BornSprite").GetComponent<VD_GraphicsSpriteWithMultipleAtlas>();
         VD_GraphicsComponent logicAura = logicBorn.GetAura().GetComponent<VD_GraphicsSpriteWithMultipleAtlas>();
 
         isBornEnabled = bornEnabled;

@@ -26,7 +26,7 @@ public class VD_HudButtonChallengeMode : VD_HudButton
 		gameWorldManager = FindObjectOfType(typeof(VD_GameWorldManager)) as VD_GameWorldManager;
 		challengeBackground = GameObject.Find("Challenge-Background").GetComponent(typeof(VD_HudBackgroundTexture)) as VD_HudBackgroundTexture;
 		autoChangeToChallengeMode = false;
-		mChallengeAnimations = transform.FindChild("AnimatedSelectLevelButton").GetComponent<VD_HudButtonChallengeAnimations>() as VD_HudButtonChallengeAnimations;
+		mChallengeAnimations = transform.FindChild("AnimatedSelectLevelButton").GetComponent<VD_HudButtonChallengeAnimations>();
 		mMagentaDark = transform.FindChild("Button_MagentaDark").gameObject;
 		mMagentaDark.renderer.enabled = false;
 		mChallengeAnimations.DisableAnimation();

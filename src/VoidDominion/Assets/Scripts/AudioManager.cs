@@ -358,7 +358,7 @@ public class VD_AudioManager :	VD_Manager
 	{
 		string fxname;
 		
-		VD_Logic objLogic = (audioSource.GetComponent<VD_Logic>()) as VD_Logic;
+		VD_Logic objLogic = audioSource.GetComponent<VD_Logic>();
 		if ( objLogic != null ) //tiene logica, y es el unico elemento sonoro de ese gameObject
 		{
 			fxname = GetFxName(audioSource.clip.name, objLogic.GetFxGameObject());
@@ -376,7 +376,7 @@ public class VD_AudioManager :	VD_Manager
 	
 	private void RemoveFx( AudioSource audioSource )
 	{
-		VD_Logic objLogic = (audioSource.GetComponent<VD_Logic>()) as VD_Logic;
+		VD_Logic objLogic = audioSource.GetComponent<VD_Logic>();
 		if ( objLogic != null ) //tiene logica, y es el unico elemento sonoro de su gameObject
 		{
 			Fx.Remove(GetFxName(audioSource.clip.name, objLogic.GetFxGameObject()));

@@ -383,7 +383,7 @@ public class VD_BrushManager : VD_Manager
 #region initialization and releases
 	public override void Initialize()
 	{
-		cursorGame = GetComponentInChildren<VD_LogicCursor>() as VD_LogicCursor;
+		cursorGame = GetComponentInChildren<VD_LogicCursor>();
 		
 		cursorGame.SendMessage("Initialize");
 		base.Initialize();
@@ -567,7 +567,7 @@ public class VD_BrushManager : VD_Manager
 			objLevelBrushes = Resources.Load("BrushesWorld01");	
 		}
 		
-		objLevelBrushes = (UnityEngine.Object) UnityEngine.Object.Instantiate(objLevelBrushes, Vector3.zero, Quaternion.identity);
+		objLevelBrushes = UnityEngine.Object.Instantiate(objLevelBrushes, Vector3.zero, Quaternion.identity);
 		
 		GameObject objLevelBrushes2 = (GameObject) objLevelBrushes;
 		VD_LevelBrushes levelBrushes = objLevelBrushes2.GetComponent<VD_LevelBrushes>();

@@ -34,7 +34,7 @@ public class VD_HudButtonSelectLanguage : VD_HudButton {
 		languageToggles = new VD_HudButtonSelectLanguage[objects.Length];
 		int i=0;
 		foreach(VD_HudButtonSelectLanguage language in objects) {
-			languageToggles[i] = language as VD_HudButtonSelectLanguage;
+			languageToggles[i] = language;
 			i++;
 		}
 		base.Initialize();

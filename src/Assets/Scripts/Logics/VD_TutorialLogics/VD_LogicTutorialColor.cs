@@ -205,18 +205,18 @@ public class VD_LogicTutorialColor : VD_Logic
 		{
 			//Mouse pointer depending on the button to be clicked
 			mTutorialMouseClick = "MouseRight";
-			hudMouse = (VD_HudElementTextured)GameObject.Find (mTutorialMouseClick).GetComponent <VD_HudElementTextured>();
+			hudMouse = GameObject.Find (mTutorialMouseClick).GetComponent <VD_HudElementTextured>();
 		}
 		else
 		{
 			mTutorialMouseClick = "MouseLeft";
-			hudMouse = (VD_HudElementTextured)GameObject.Find (mTutorialMouseClick).GetComponent <VD_HudElementTextured>();
+			hudMouse = GameObject.Find (mTutorialMouseClick).GetComponent <VD_HudElementTextured>();
 		}
 
 		// The tab exists in tutorials using mouse or mouse right and the first step must be executed
 		if ((UseMouseLeft || UseMouseRight) && !skipFirst)
 		{
-			hudTab = (VD_HudElementTextured)GameObject.Find ("TabButton").GetComponent <VD_HudElementTextured>();
+			hudTab = GameObject.Find ("TabButton").GetComponent <VD_HudElementTextured>();
 		}
 
 		// Mouse must not be added to the hud manager here for the tutorials with mouse or mouse right

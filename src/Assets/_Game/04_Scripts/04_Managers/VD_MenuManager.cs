@@ -403,7 +403,7 @@ public class VD_MenuManager : VD_Manager
 	{
 		keyboardInput.UpdateKeyboardInput();
 		
-		TextMesh   profileToInputName = (TextMesh)(GameObject.Find( "ProfileToInputName" ).transform.FindChild( "AssociatedText" ).GetComponent<TextMesh>());
+		TextMesh   profileToInputName = GameObject.Find( "ProfileToInputName" ).transform.FindChild( "AssociatedText" ).GetComponent<TextMesh>();
 		
 		profileToInputName.text = keyboardInput.GetInput();
 
@@ -1368,7 +1368,7 @@ public class VD_MenuManager : VD_Manager
 		hudManager.AddHudElement( "ExtrasLabel" );
 		hudManager.AddHudElement( "NextPageButton" );
 
-		((VD_HudButtonArtGalleryLowResolution)hudManager.GetHudElement( "ImageLow" ).GetComponent<VD_HudButtonArtGalleryLowResolution>()).Init();
+		hudManager.GetHudElement( "ImageLow" ).GetComponent<VD_HudButtonArtGalleryLowResolution>().Init();
 
 		hudManager.AddHudElement( "Page0" );
 		hudManager.AddHudElement( "Page1" );
@@ -2919,7 +2919,7 @@ public class VD_MenuManager : VD_Manager
 		hudManager.AddHudElement( "InputProfileNameLabel" );
 		profileToInputName.Disable();
 		
-		TextMesh   textMesh = (TextMesh)(GameObject.Find( "ProfileToInputName" ).transform.FindChild( "AssociatedText" ).GetComponent<TextMesh>());
+		TextMesh   textMesh = GameObject.Find( "ProfileToInputName" ).transform.FindChild( "AssociatedText" ).GetComponent<TextMesh>();
 
 		textMesh.text = string.Empty;
 		textMesh.renderer.material.color = Color.white;

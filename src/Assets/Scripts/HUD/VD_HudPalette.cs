@@ -715,12 +715,12 @@ public List<TerrainColor> currentColors;
 
 	public bool GetIsUnFolded()
 	{
-		return state == PaletteState.ChoosingColor?true:false;
+		return state == PaletteState.ChoosingColor;
 	}
 	
 	public bool GetIsFolded()
 	{
-		return state == PaletteState.Idle?true:false;
+		return state == PaletteState.Idle;
 	}
 	
 	public void AutoFoldPalette() {

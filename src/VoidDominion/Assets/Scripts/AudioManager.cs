@@ -320,13 +320,13 @@ public class VD_AudioManager :	VD_Manager
 	
 	private bool IsVoice( AudioSource audioSource )
 	{
-		return ( (audioSource.gameObject.GetComponent<VD_Voice>()) != null ? true : false );
+		return ( (audioSource.gameObject.GetComponent<VD_Voice>()) != null );
 	}
 	
 	private bool IsSong( AudioSource audioSource )
 	{
 		if (Song != null)
-			return ( audioSource.audio.name.CompareTo(Song.audio.name) == 0 ? true : false );
+			return ( audioSource.audio.name.CompareTo(Song.audio.name) == 0 );
 		else
 			return false;
 	}
@@ -593,7 +593,7 @@ public class VD_AudioManager :	VD_Manager
 		bool found = false;
 		for (int i = 0 ; i < outOfScreenLoopsFxPlaying.Count && !found; ++i)
 		{
-			found = ( outOfScreenLoopsFxPlaying[i].name.CompareTo(name) == 0 ? true : false );
+			found = ( outOfScreenLoopsFxPlaying[i].name.CompareTo(name) == 0 );
 		}
 		return found;
 	}

@@ -95,7 +95,6 @@ public class VD_HudText : VD_HudElement
 				
 				switch (this.textMesh.anchor) {
 				case TextAnchor.UpperCenter:
-						quadCenter.x = quadCenter.x;
 						quadCenter.y += halfHeight;
 						break;
 				case TextAnchor.UpperLeft:
@@ -108,20 +107,15 @@ public class VD_HudText : VD_HudElement
 						break;
 						
 				case TextAnchor.MiddleCenter:
-						quadCenter.x = quadCenter.x;
-						quadCenter.y = quadCenter.y;
 						break;
 				case TextAnchor.MiddleLeft:
 						quadCenter.x += halfWidth;
-						quadCenter.y = quadCenter.y;
 						break;
 				case TextAnchor.MiddleRight:
 						quadCenter.x += -halfWidth;
-						quadCenter.y = quadCenter.y;
 						break;
 						
 				case TextAnchor.LowerCenter:
-						quadCenter.x = quadCenter.x;
 						quadCenter.y += -halfHeight;
 						break;
 				case TextAnchor.LowerLeft:

@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 public delegate UnityEngine.Object  LoadAssetDelegate(string path, Type type);
-public delegate string              PathFromGUIDDelegate(string path);
-public delegate string              GUIDFromPathDelegate(string guid);
+public delegate string              PathFromGUIDDelegate(string guid);
+public delegate string              GUIDFromPathDelegate(string path);
 
 public interface ISpriteAggregator
 {

@@ -26,10 +26,10 @@ public class VD_HudHideByMoving : VD_HudElementTextured {
 	public override void Initialize() {
 		base.Initialize();
 		CalculateHideDisplacement();
-		CalculateDisplacementSpeed();
 		VD_HudManager hudManager = GameObject.FindObjectOfType( typeof(VD_HudManager) ) as VD_HudManager;
 		
 		elapsedTime = hudManager.DefaultHideElapsedTime;
+		CalculateDisplacementSpeed();
 	}
 	
 	public override void Reset() {
